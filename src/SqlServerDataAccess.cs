@@ -15,6 +15,12 @@ namespace ApiDbProcessor
         public SqlConnection connection = new SqlConnection();
         #endregion
 
+        public SqlServerDataAccess()
+        {
+            string sResult = "";
+            AssignConnection(out connection, ref sResult);
+        }
+
         #region SQL Datatypes
 
         public const short SQL_READER = 1;
