@@ -117,11 +117,7 @@ namespace ApiDbProcessor
             SqlCommand command = new SqlCommand();
             try
             {
-                if (!SetConnectionNonQuery(ref command, ref sResult))
-                {
-                    return bStatus;
-                }
-
+                command.Connection = tTransaction.Connection;
                 command.CommandText = sQuery;
                 command.Transaction = tTransaction;
 
@@ -144,8 +140,7 @@ namespace ApiDbProcessor
             }
             finally
             {
-                // Runs even when the setup fails, since the setup always leaves a connection
-                // attached to the command.
+                // The command runs on the transaction's own connection, which is closed here.
                 command.Connection.Close();
                 command.Connection = null;
                 command.Dispose();

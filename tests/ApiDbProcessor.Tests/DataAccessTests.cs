@@ -50,6 +50,23 @@ public class DataAccessTests
     }
 
     [Fact]
+    public void StatementInTheCallersTransactionCommitsOrRollsBack()
+    {
+        StandIn.Add("INSERT INTO Tbl_VehicleTypes (ID, Vehicles_Type) VALUES (@p0, @p1)", 93, "Car");
+        var data = new SqlServerDataAccess();
+        string sResult = "";
+        data.OpenConnection(ref sResult);
+        var transaction = data.connection.BeginTransaction();
+        Assert.True(data.SqlNonQueryExecutor("UPDATE Tbl_VehicleTypes SET Vehicles_Type = 'Cab' WHERE ID = 93", ref transaction, ref sResult));
+        Assert.Equal("Cab", StandIn.Get("SELECT Vehicles_Type FROM Tbl_VehicleTypes WHERE ID = 93"));
+
+        data.OpenConnection(ref sResult);
+        transaction = data.connection.BeginTransaction();
+        Assert.False(data.SqlNonQueryExecutor("UPDATE Tbl_VehicleTypes SET Vehicles_Type = 'Cab' WHERE ID = 94", ref transaction, ref sResult));
+        Assert.Equal("No record affected. ", sResult);
+    }
+
+    [Fact]
     public void LoginCheckFillsTheUserOrRefusesAWrongPassword()
     {
         StandIn.Add("INSERT INTO Tbl_HR (User_ID, UserLoginID, Password, User_Name, Mobil_No, Status) VALUES (@p0, @p1, @p2, @p3, @p4, @p5)",
