@@ -25,6 +25,7 @@ public static class Server
             while (true)
             {
                 var client = listener.AcceptTcpClient();
+                client.NoDelay = true;
                 new Thread(() => Serve(client)) { IsBackground = true }.Start();
             }
         }) { IsBackground = true }.Start();
