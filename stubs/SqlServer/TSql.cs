@@ -305,7 +305,7 @@ static class TSql
             while (i < j)
             {
                 var k = t[i];
-                if (k.Kind == TokKind.Word && !k.Bracketed && Is(i + 1, "(") && (Is(i, "isnull") || Is(i, "convert")))
+                if (k.Kind == TokKind.Word && !k.Bracketed && Is(i + 1, "(") && (Is(i, "isnull") || Is(i, "convert") || Is(i, "max") || Is(i, "min")))
                 {
                     int close = Close(i + 1);
                     Append(sb, Call(i, close), false);
@@ -339,10 +339,12 @@ static class TSql
             sb.Append(text);
         }
 
-        /// <summary>ISNULL takes its first argument's type; CONVERT gives its target type.</summary>
+        /// <summary>ISNULL takes its first argument's type; CONVERT gives its target type; MAX and MIN refuse a bit.</summary>
         string Call(int name, int close)
         {
             var args = Args(name + 1, close);
+            if ((Is(name, "max") || Is(name, "min")) && args.Count == 1 && TypeOf(args[0].Item1, args[0].Item2)?.Kind == "bit")
+                throw new InvalidOperationException($"Operand data type bit is invalid for {t[name].Text.ToLowerInvariant()} operator.");
             if (Is(name, "isnull") && args.Count == 2)
                 return $"coalesce({Emit(args[0].Item1, args[0].Item2)}, {As(Emit(args[1].Item1, args[1].Item2), TypeOf(args[0].Item1, args[0].Item2))})";
             if (!Is(name, "convert") || args.Count < 2) return t[name].Text + "(" + string.Join(", ", args.Select(a => Emit(a.Item1, a.Item2))) + ")";
