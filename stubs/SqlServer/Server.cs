@@ -171,10 +171,9 @@ public static class Server
                 };
                 p += len;
             }
-            else if (type is 0xE7 or 0xA7 or 0xEF or 0xAF or 0x63 or 0x23)
+            else if (type is 0xE7 or 0xEF or 0x63)
             {
-                var text = type is 0xE7 or 0xEF or 0x63 ? Encoding.Unicode : Encoding.Latin1;
-                bool isLong = type is 0x63 or 0x23;
+                bool isLong = type == 0x63;
                 bool plp = !isLong && BinaryPrimitives.ReadUInt16LittleEndian(span[p..]) == 0xFFFF;
                 p += (isLong ? 4 : 2) + 5;
                 var bytes = new MemoryStream();
@@ -187,7 +186,7 @@ public static class Server
                     p += 4;
                 }
                 else if (!isNull) { bytes.Write(m, p, (int)len); p += (int)len; }
-                v = isNull ? null : text.GetString(bytes.ToArray());
+                v = isNull ? null : Encoding.Unicode.GetString(bytes.ToArray());
             }
             else throw new NotSupportedException($"parameter type 0x{type:X2}");
             pars.Add(new(name, v));
