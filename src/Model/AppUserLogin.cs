@@ -1838,7 +1838,7 @@ $" ISNULL(Convert(Varchar(20), pealt.InTime, 120), '-') pealtInTime,isnull(pealt
             DataTable dt = new DataTable();
             try
             {
-                string query = "select max(Tbl_Pass_Request.STATUS) as STATUS from Tbl_Pass_Request where  Tbl_Pass_Request.VehicleNumber='" + vehNo + " ' " +
+                string query = "select convert(bit, max(convert(int, Tbl_Pass_Request.STATUS))) as STATUS from Tbl_Pass_Request where  Tbl_Pass_Request.VehicleNumber='" + vehNo + " ' " +
                 "And SiteID= '" + siteId + "' and UserID = '" + userid + "'";
                 dt = (new SqlServerDataAccess()).SqlQueryExecutor(query, ref sResult);
 

@@ -91,17 +91,17 @@ public class PassAndPenaltyTests
 
         login.savePassdetails(NewPass("EXP-RUN", "30"), ref sResult);
         Assert.False(login.checkpassExistStatus("EXP-RUN", ref sResult));
+        Assert.True(login.GetPASSStatus(ref sResult, "60", "60", "EXP-RUN"));
         Assert.True(login.ViewEXPIREDPASS(ref sResult, "60", "60", "EXP-RUN"));
         Assert.Equal("true", login.EXPIREDPASS(ref sResult, "60", Pass("ID", "EXP-RUN").ToString(), "EXP-RUN"));
         Assert.False(login.ViewEXPIREDPASS(ref sResult, "60", "60", "EXP-RUN"));
+        Assert.False(login.GetPASSStatus(ref sResult, "60", "60", "EXP-RUN"));
 
         login.savePassdetails(NewPass("EXP-END", "1"), ref sResult);
         Assert.True(login.checkpassExistStatus("EXP-END", ref sResult));
         Assert.False((bool)Pass("Status", "EXP-END"));
         Assert.NotNull(Pass("PassExpiredDate", "EXP-END") as DateTime?);
-
-        // Its MAX(STATUS) is refused by SQL Server on a bit column, so the answer stays true.
-        Assert.True(login.GetPASSStatus(ref sResult, "60", "60", "EXP-END"));
-        Assert.Contains("Operand data type bit is invalid for max operator", sResult);
+        Assert.False(login.GetPASSStatus(ref sResult, "60", "60", "EXP-END"));
+        Assert.True(login.GetPASSStatus(ref sResult, "60", "60", "EXP-NONE"));
     }
 }
