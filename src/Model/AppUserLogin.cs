@@ -1920,7 +1920,7 @@ $" ISNULL(Convert(Varchar(20), pealt.InTime, 120), '-') pealtInTime,isnull(pealt
                 {
                     DateTime strParseDate = Convert.ToDateTime(pass1.startdate);
                     int valiDays = Convert.ToInt32(pass1.passValiditydays);
-                    if (valiDays == 49)
+                    if (valiDays == 1)
                     {
                         pass1.startdate = strParseDate.ToString("yyyy/MM/dd");
                         pass1.Enddate = strParseDate.ToString("yyyy/MM/dd");

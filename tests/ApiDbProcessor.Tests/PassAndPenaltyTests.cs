@@ -62,6 +62,11 @@ public class PassAndPenaltyTests
         renewal.expired = true;
         Assert.True(login.savePassdetails(renewal, ref sResult));
         Assert.Equal(2, StandIn.Get("SELECT COUNT(*) FROM Tbl_Pass_Request WHERE VehicleNumber = 'PASS-30'"));
+
+        var oneDayRenewal = NewPass("PASS-1", "1", "2");
+        oneDayRenewal.expired = true;
+        Assert.True(login.savePassdetails(oneDayRenewal, ref sResult));
+        Assert.Equal(DateTime.Today, StandIn.Get("SELECT MAX(EndDate) FROM Tbl_Pass_Request WHERE VehicleNumber = 'PASS-1'"));
     }
 
     [Fact]
