@@ -620,7 +620,7 @@ namespace ApiDbProcessor.Model
             {
                 DateTime parkingDate = Convert.ToDateTime(date).Date;
                 DataTable dt = new DataTable();
-                string query = "SELECT ParkingAmount FROM Tbl_Parking_Request WHERE Vehicle_No='" + vehicleno + "' AND UserId=" + long.Parse(userID) + " AND InTime='" + parkingDate.ToString("yyyy-MM-dd") + "'";
+                string query = "SELECT ParkingAmount FROM Tbl_Parking_Request WHERE Vehicle_No='" + vehicleno + "' AND UserId=" + long.Parse(userID) + " AND CONVERT(VARCHAR(10), InTime, 120)='" + parkingDate.ToString("yyyy-MM-dd") + "'";
 
                 dt = (new SqlServerDataAccess()).SqlQueryExecutor(query, ref sResult);
                 if (dt != null && dt.Rows.Count > 0)

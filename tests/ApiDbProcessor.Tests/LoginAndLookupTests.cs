@@ -124,13 +124,13 @@ public class LoginAndLookupTests
     [Fact]
     public void ParkingLookUps()
     {
-        DateTime midnight = DateTime.Today;
-        StandIn.Add("INSERT INTO Tbl_Parking_Request (Rate_ID, Site_Id, UserId, Vehicle_No, ParkingAmount, InTime, Status) VALUES (270, 27, 5, 'KA27', 40, @p0, 1)", midnight);
-        StandIn.Add("INSERT INTO Tbl_Parking_Request (Rate_ID, Site_Id, UserId, Vehicle_No, ParkingAmount, InTime, Status) VALUES (271, 27, 5, 'KA27', 0, getdate(), 0)");
+        StandIn.Add("INSERT INTO Tbl_Parking_Request (Rate_ID, Site_Id, UserId, Vehicle_No, ParkingAmount, InTime, Status) VALUES (270, 27, 5, 'KA27', 40, @p0, 1)", DateTime.Today.AddHours(10.5));
+        StandIn.Add("INSERT INTO Tbl_Parking_Request (Rate_ID, Site_Id, UserId, Vehicle_No, ParkingAmount, InTime, Status) VALUES (271, 27, 6, 'KA27', 0, getdate(), 0)");
         var login = new AppUserLogin();
         string latest = login.getPakingIDVehicle("KA27", ref sResult);
         Assert.Equal(StandIn.Get("SELECT MAX(ParkingReqId) FROM Tbl_Parking_Request").ToString(), latest);
         Assert.Equal("271", login.getRateID(latest, "KA27", ref sResult));
-        Assert.Equal("40", login.getparkingAmount("5", "KA27", midnight.ToString("yyyy-MM-dd"), ref sResult));
+        Assert.Equal("40", login.getparkingAmount("5", "KA27", DateTime.Today.ToString("yyyy-MM-dd"), ref sResult));
+        Assert.Equal("-", login.getparkingAmount("5", "KA27", DateTime.Today.AddDays(-1).ToString("yyyy-MM-dd"), ref sResult));
     }
 }
