@@ -150,8 +150,8 @@ namespace ApiDbProcessor
         }
 
         /// <summary>
-        /// Returns the affected row count, 0 when nothing was counted or the connection could not
-        /// be opened, and -100 on a SQL error.
+        /// Returns the affected row count, 0 when nothing was counted, and -100 on a SQL error or
+        /// when the connection could not be opened.
         /// </summary>
         public Int32 SqlNonQueryExecutor(string sQuery, ref string sResult)
         {
@@ -162,7 +162,7 @@ namespace ApiDbProcessor
             {
                 if (!SetConnectionNonQuery(ref command, ref sResult))
                 {
-                    return iStatus = 0;
+                    return iStatus = -100;
                 }
                 command.CommandText = sQuery;
                 iStatus = command.ExecuteNonQuery();
@@ -226,8 +226,7 @@ namespace ApiDbProcessor
 
         /// <summary>
         /// Each call builds its own connection from the connection string, not the shared public
-        /// field. An open failure is swallowed, so the false return comes back with sResult left as
-        /// it was.
+        /// field. An open failure comes back as false, with its message in sResult.
         /// </summary>
         private bool SetConnectionNonQuery(ref SqlCommand command, ref string sResult)
         {
@@ -244,7 +243,7 @@ namespace ApiDbProcessor
                 }
                 catch (Exception ex)
                 {
-
+                    sResult = ex.Message.Length > 100 ? ex.Message.Substring(0, 100) : ex.Message;
                 }
                 // Attached even when Open failed, so the finally blocks in the callers always have
                 // a connection to close.

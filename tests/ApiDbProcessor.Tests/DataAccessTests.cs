@@ -1,4 +1,5 @@
 using System.Data;
+using System.Reflection;
 using ApiDbProcessor;
 using ApiDbProcessor.Model;
 using Xunit;
@@ -19,6 +20,13 @@ public class DataAccessTests
         Assert.Equal(-100, data.SqlNonQueryExecutor("UPDATE No_Such_Table SET x = 1", ref sResult));
         Assert.Contains("UPDATE No_Such_Table SET x = 1", sResult);
         Assert.Contains("no such table", sResult);
+
+        // No server listens on port 1: the failed open is an error too, and says why.
+        var down = new SqlServerDataAccess();
+        typeof(SqlServerDataAccess).GetField("connectionString", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(down, "Data Source=127.0.0.1,1;Connect Timeout=1");
+        sResult = "";
+        Assert.Equal(-100, down.SqlNonQueryExecutor("UPDATE Tbl_VehicleTypes SET Vehicles_Type = 'Bus'", ref sResult));
+        Assert.NotEqual("", sResult);
     }
 
     [Fact]
