@@ -153,7 +153,7 @@ namespace ApiDbProcessor
         /// Returns the affected row count, 0 when nothing was counted, and -100 on a SQL error or
         /// when the connection could not be opened.
         /// </summary>
-        public Int32 SqlNonQueryExecutor(string sQuery, ref string sResult)
+        public Int32 SqlNonQueryExecutor(string sQuery, ref string sResult, params SqlParameter[] parameters)
         {
             Int32 iStatus = 0;
             SqlCommand command = new SqlCommand();
@@ -165,6 +165,7 @@ namespace ApiDbProcessor
                     return iStatus = -100;
                 }
                 command.CommandText = sQuery;
+                AddParameters(command, parameters);
                 iStatus = command.ExecuteNonQuery();
 
                 // ExecuteNonQuery gives -1 for statements that report no row count, and that case
@@ -193,7 +194,7 @@ namespace ApiDbProcessor
         /// Returns an empty table when the setup fails and null on a SQL error, so callers must
         /// handle both.
         /// </summary>
-        public DataTable SqlQueryExecutor(string sQuery, ref string sResult)
+        public DataTable SqlQueryExecutor(string sQuery, ref string sResult, params SqlParameter[] parameters)
         {
 
             DataTable dTable = new DataTable();
@@ -206,6 +207,7 @@ namespace ApiDbProcessor
                     return dTable;
                 }
                 command.CommandText = sQuery;
+                AddParameters(command, parameters);
                 SqlDataAdapter da = new SqlDataAdapter(command);
                 // The connection is left closed here, and Fill opens and closes it on its own.
                 da.Fill(dTable);
@@ -222,6 +224,19 @@ namespace ApiDbProcessor
             }
             return dTable;
 
+        }
+
+        /// <summary>
+        /// The values go to the server apart from the SQL text. A null value is sent as '', as it
+        /// stood in the SQL when values were joined into it.
+        /// </summary>
+        private void AddParameters(SqlCommand command, SqlParameter[] parameters)
+        {
+            foreach (SqlParameter parameter in parameters)
+            {
+                parameter.Value = parameter.Value ?? "";
+                command.Parameters.Add(parameter);
+            }
         }
 
         /// <summary>

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Data;
+using System.Data.SqlClient;
 using System.Linq;
 using System.Security.Cryptography;
 using System.Text;
@@ -63,9 +64,9 @@ namespace ApiDbProcessor.Model
             try
             {
                 string sResult = "";
-                string query = "Select UserLoginId from Tbl_HR Where UserLoginID='" + email + "' AND  Status ='1'";
+                string query = "Select UserLoginId from Tbl_HR Where UserLoginID=@email AND  Status ='1'";
 
-                dt = (new SqlServerDataAccess()).SqlQueryExecutor(query, ref sResult);
+                dt = (new SqlServerDataAccess()).SqlQueryExecutor(query, ref sResult, new SqlParameter("@email", email));
             }
             catch (Exception ex)
             {
@@ -81,9 +82,9 @@ namespace ApiDbProcessor.Model
             DataTable dt = new DataTable();
             try
             {
-                string query = "Select UserLoginId from Tbl_HR Where UserLoginID='" + email + "' AND  Status =1";
+                string query = "Select UserLoginId from Tbl_HR Where UserLoginID=@email AND  Status =1";
                 sResult = sResult + " 2 Query=" + query;
-                dt = (new SqlServerDataAccess()).SqlQueryExecutor(query, ref sResult);
+                dt = (new SqlServerDataAccess()).SqlQueryExecutor(query, ref sResult, new SqlParameter("@email", email));
                 sResult = sResult + " DT COUNT = " + dt.Rows.Count;
                 if (dt != null && dt.Rows.Count > 0)
                 {
@@ -104,8 +105,8 @@ namespace ApiDbProcessor.Model
         {
             bool status = false;
             DataTable dt = new DataTable();
-            string query = "Select User_Name,UserLoginID, Mobil_No,User_Type, User_ID from Tbl_HR Where UserLoginID='" + emailID + "' and password='" + password + "' and Status='1'";
-            dt = (new SqlServerDataAccess()).SqlQueryExecutor(query, ref error);
+            string query = "Select User_Name,UserLoginID, Mobil_No,User_Type, User_ID from Tbl_HR Where UserLoginID=@emailID and password=@password and Status='1'";
+            dt = (new SqlServerDataAccess()).SqlQueryExecutor(query, ref error, new SqlParameter("@emailID", emailID), new SqlParameter("@password", password));
             if (dt != null && dt.Rows.Count > 0)
             {
                 idCustomer = dt.Rows[0]["User_ID"].ToString();
@@ -134,8 +135,8 @@ namespace ApiDbProcessor.Model
                 "  , Tbl_Site.Site_ID FROM TBL_DEVICE " +
                 "   JOIN Tbl_Mapping_Dev_Site_Emp ON Tbl_DEVICE.DeviceID = Tbl_Mapping_Dev_Site_Emp.DeviceID" +
                 "   JOIN TBL_Site on Tbl_Site.Site_ID = Tbl_Mapping_Dev_Site_Emp.Site_ID" +
-                "   WHERE TBL_DEVICE.IMEINumber = '" + imei + "'";
-                dt = (new SqlServerDataAccess()).SqlQueryExecutor(query, ref error);
+                "   WHERE TBL_DEVICE.IMEINumber = @imei";
+                dt = (new SqlServerDataAccess()).SqlQueryExecutor(query, ref error, new SqlParameter("@imei", imei));
 
                 if (dt != null && dt.Rows.Count > 0)
                 {
@@ -154,9 +155,9 @@ namespace ApiDbProcessor.Model
                             " (User_ID, DeviceID, Imei, Token, Status, LoginTime, LoginId, Password) " +
                             " VALUES" +
                             "(" + idCustomer + "," +
-                            deviceId + ",'" + imei + "','" +
-                            token + "','1',getdate(),'" + emailID + "','" + password + "')";
-                    (new SqlServerDataAccess()).SqlNonQueryExecutor(query, ref error);
+                            deviceId + ",@imei,@token,'1',getdate(),@emailID,@password)";
+                    (new SqlServerDataAccess()).SqlNonQueryExecutor(query, ref error, new SqlParameter("@imei", imei), new SqlParameter("@token", token),
+                        new SqlParameter("@emailID", emailID), new SqlParameter("@password", password));
 
                     status = true;
                 }
@@ -175,12 +176,12 @@ namespace ApiDbProcessor.Model
             {
 
                 string query = "SELECT App_User_Login_ID FROM Tbl_HR_App_Login " +
-                    "WHERE Imei='" + imei + "' " +
-                    " AND Token = '" + token + "' " +
-                    " AND LoginId = '" + emailID + "' " +
+                    "WHERE Imei=@imei " +
+                    " AND Token = @token " +
+                    " AND LoginId = @emailID " +
                     " AND Status = '1'";
 
-                dt = (new SqlServerDataAccess()).SqlQueryExecutor(query, ref sResult);
+                dt = (new SqlServerDataAccess()).SqlQueryExecutor(query, ref sResult, new SqlParameter("@imei", imei), new SqlParameter("@token", token), new SqlParameter("@emailID", emailID));
                 if (dt != null && dt.Rows.Count > 0)
                 {
                     status = true;
@@ -256,9 +257,9 @@ namespace ApiDbProcessor.Model
             bool status = false;
             try
             {
-                string query = "update [lissom_pms].[dbo].[Tbl_HR_App_Login] SET Status='0',  LogoutTime=getdate() Where Token='" + token + "' and Imei='" + imei + "' and LoginId= '" + emailID + "'";
+                string query = "update [lissom_pms].[dbo].[Tbl_HR_App_Login] SET Status='0',  LogoutTime=getdate() Where Token=@token and Imei=@imei and LoginId= @emailID";
 
-                if ((new SqlServerDataAccess()).SqlNonQueryExecutor(query, ref sResult) > 0) status = true;
+                if ((new SqlServerDataAccess()).SqlNonQueryExecutor(query, ref sResult, new SqlParameter("@token", token), new SqlParameter("@imei", imei), new SqlParameter("@emailID", emailID)) > 0) status = true;
             }
             catch (Exception ex)
             {
@@ -1552,17 +1553,17 @@ $" ISNULL(Convert(Varchar(20), pealt.InTime, 120), '-') pealtInTime,isnull(pealt
                   $"  JOIN TBL_HR hr on hr.User_id = req.UserID " +
            $" left Join Tbl_Pass_Request as pass On pass.ID=req.PassID " +
          $"   left join Tbl_Peanalty_Request as pealt On pealt.VehicleNumber=req.Vehicle_No " +
-         $"   where req.Site_Id=" + siteid;
+         $"   where req.Site_Id=@siteid";
                 if (type == "1")
                 {
                     query += "  AND CONVERT(VARCHAR(10), req.InTime,120) = '" + Convert.ToDateTime(search).ToString("yyyy-MM-dd") + "'";
                 }
                 else if (type == "2")
                 {
-                    query += "  AND req.Vehicle_No like '%" + search + "%'";
+                    query += "  AND req.Vehicle_No like @search";
                 }
                 DataTable dt = new DataTable();
-                dt = (new SqlServerDataAccess()).SqlQueryExecutor(query, ref sResult);
+                dt = (new SqlServerDataAccess()).SqlQueryExecutor(query, ref sResult, new SqlParameter("@siteid", siteid), new SqlParameter("@search", "%" + search + "%"));
                 if (dt != null && dt.Rows.Count > 0)
                 {
                     list = dt.AsEnumerable().Select(e => new RequestDetails()
@@ -1611,9 +1612,9 @@ $" ISNULL(Convert(Varchar(20), pealt.InTime, 120), '-') pealtInTime,isnull(pealt
             try
             {
                 DataTable dt = new DataTable();
-                string query = "SELECT Charges FROM Tbl_Penalty WHERE Penalty_Type='" + penaltyType + "' AND SiteID=" + long.Parse(siteId);
+                string query = "SELECT Charges FROM Tbl_Penalty WHERE Penalty_Type=@penaltyType AND SiteID=" + long.Parse(siteId);
 
-                dt = (new SqlServerDataAccess()).SqlQueryExecutor(query, ref sResult);
+                dt = (new SqlServerDataAccess()).SqlQueryExecutor(query, ref sResult, new SqlParameter("@penaltyType", penaltyType));
                 if (dt != null && dt.Rows.Count > 0)
                 {
                     return dt.Rows[0]["Charges"].ToString();
@@ -1633,9 +1634,9 @@ $" ISNULL(Convert(Varchar(20), pealt.InTime, 120), '-') pealtInTime,isnull(pealt
             {
                 DateTime today = DateTime.Now.Date;
                 DataTable dt = new DataTable();
-                string query = "SELECT No_of_penalty,PenaltyType FROM Tbl_Peanalty_Request WHERE VehicleNumber='" + penalty1.vehno + "' " +
-                " AND SiteID='" + penalty1.siteId + "' AND DeviceID='" + penalty1.deviceId + "' AND CONVERT(VARCHAR(10), Tbl_Peanalty_Request.InTime,120)='" + Convert.ToDateTime(today).ToString("yyyy-MM-dd") + "'";
-                dt = (new SqlServerDataAccess()).SqlQueryExecutor(query, ref sResult);
+                string query = "SELECT No_of_penalty,PenaltyType FROM Tbl_Peanalty_Request WHERE VehicleNumber=@vehno " +
+                " AND SiteID=@siteId AND DeviceID=@deviceId AND CONVERT(VARCHAR(10), Tbl_Peanalty_Request.InTime,120)='" + Convert.ToDateTime(today).ToString("yyyy-MM-dd") + "'";
+                dt = (new SqlServerDataAccess()).SqlQueryExecutor(query, ref sResult, new SqlParameter("@vehno", penalty1.vehno), new SqlParameter("@siteId", penalty1.siteId), new SqlParameter("@deviceId", penalty1.deviceId));
 
                 if (dt != null && dt.Rows.Count > 0)
                 {
@@ -1650,11 +1651,14 @@ $" ISNULL(Convert(Varchar(20), pealt.InTime, 120), '-') pealtInTime,isnull(pealt
                     penalty1.amount = Convert.ToString(penaltyAmount);
                     query = "INSERT INTO Tbl_Peanalty_Request" +
                   "(VehicleNumber,PenaltyType,PenaltyRate,No_of_penalty,SiteName,PenaltyAmount,SiteID,UserID,DeviceID,InTime,Status,Sitetypename,PenaltyUniqueNumber) " +
-                  " VALUES('" + penalty1.vehno + "','" + penalty1.penaltyType + "','" + penalty1.penaltyrate + "','" + penaltytimes.ToString() + "'," +
-                  "'" + penalty1.siteName + "'," +
-                  "'" + penalty1.amount + "','" + penalty1.siteId + "','" + penalty1.idUser + "'," +
-                  "'" + penalty1.deviceId + "', getdate(), '1' ,'" + penalty1.siteType + "','" + penalty1.PenaltyNumber + "')";
-                    if ((new SqlServerDataAccess()).SqlNonQueryExecutor(query, ref sResult) > 0) status = true;
+                  " VALUES(@vehno,@penaltyType,@penaltyrate,'" + penaltytimes.ToString() + "'," +
+                  "@siteName," +
+                  "'" + penalty1.amount + "',@siteId,@idUser," +
+                  "@deviceId, getdate(), '1' ,@siteType,@PenaltyNumber)";
+                    if ((new SqlServerDataAccess()).SqlNonQueryExecutor(query, ref sResult, new SqlParameter("@vehno", penalty1.vehno), new SqlParameter("@penaltyType", penalty1.penaltyType),
+                        new SqlParameter("@penaltyrate", penalty1.penaltyrate), new SqlParameter("@siteName", penalty1.siteName), new SqlParameter("@siteId", penalty1.siteId),
+                        new SqlParameter("@idUser", penalty1.idUser), new SqlParameter("@deviceId", penalty1.deviceId), new SqlParameter("@siteType", penalty1.siteType),
+                        new SqlParameter("@PenaltyNumber", penalty1.PenaltyNumber)) > 0) status = true;
                 }
 
             }
@@ -1754,9 +1758,9 @@ $" ISNULL(Convert(Varchar(20), pealt.InTime, 120), '-') pealtInTime,isnull(pealt
                 string query = "Select max(Tbl_Mapping_Site_Employee.Site_ID) As Site_ID "+
                                " from Tbl_Mapping_Site_Employee "+
                         " inner join Tbl_HR on Tbl_Mapping_Site_Employee.Emp_ID = Tbl_HR.User_ID" +
-                        " where Tbl_HR.Email_ID ='" + emailID + "' AND Tbl_HR.Password = '" + password + "'";
+                        " where Tbl_HR.Email_ID =@emailID AND Tbl_HR.Password = @password";
 
-                dt = (new SqlServerDataAccess()).SqlQueryExecutor(query, ref sResult);
+                dt = (new SqlServerDataAccess()).SqlQueryExecutor(query, ref sResult, new SqlParameter("@emailID", emailID), new SqlParameter("@password", password));
                 if (dt != null && dt.Rows.Count > 0)
                 {
                     return dt.Rows[0]["Site_ID"].ToString();
@@ -1875,9 +1879,16 @@ $" ISNULL(Convert(Varchar(20), pealt.InTime, 120), '-') pealtInTime,isnull(pealt
                 DateTime today = DateTime.Now.Date;
                 DataTable dt = new DataTable();
 
-                string query = "SELECT VehicleNumber,PassType,PassAmount FROM Tbl_Pass_Request WHERE VehicleNumber='" + pass1.vehno + "' " +
-                " AND SiteID='" + pass1.siteId + "' AND DeviceID='" + pass1.deviceId + "' AND CONVERT(VARCHAR(10), Tbl_Pass_Request.CreateDateTime,120)='" + Convert.ToDateTime(today).ToString("yyyy-MM-dd") + "'";
-                dt = (new SqlServerDataAccess()).SqlQueryExecutor(query, ref sResult);
+                string query = "SELECT VehicleNumber,PassType,PassAmount FROM Tbl_Pass_Request WHERE VehicleNumber=@vehno " +
+                " AND SiteID=@siteId AND DeviceID=@deviceId AND CONVERT(VARCHAR(10), Tbl_Pass_Request.CreateDateTime,120)='" + Convert.ToDateTime(today).ToString("yyyy-MM-dd") + "'";
+                dt = (new SqlServerDataAccess()).SqlQueryExecutor(query, ref sResult, new SqlParameter("@vehno", pass1.vehno), new SqlParameter("@siteId", pass1.siteId), new SqlParameter("@deviceId", pass1.deviceId));
+                // The request's values for the one INSERT below that runs.
+                SqlParameter[] values = { new SqlParameter("@vehicleType", pass1.vehicleType), new SqlParameter("@passType", pass1.passType), new SqlParameter("@vehno", pass1.vehno),
+                    new SqlParameter("@passAmonut", pass1.passAmonut), new SqlParameter("@passvalidity", pass1.passvalidity), new SqlParameter("@passholderName", pass1.passholderName),
+                    new SqlParameter("@passholdercompanyName", pass1.passholdercompanyName), new SqlParameter("@passholderdesignation", pass1.passholderdesignation),
+                    new SqlParameter("@passholdercontact", pass1.passholdercontact), new SqlParameter("@passholderEmail", pass1.passholderEmail), new SqlParameter("@idUser", pass1.idUser),
+                    new SqlParameter("@siteId", pass1.siteId), new SqlParameter("@deviceId", pass1.deviceId), new SqlParameter("@siteName", pass1.siteName),
+                    new SqlParameter("@siteType", pass1.siteType), new SqlParameter("@PassNumber", pass1.PassNumber) };
                 if (dt != null && dt.Rows.Count > 0)
                 {
                     string sVN = dt.Rows[0]["VehicleNumber"].ToString();
@@ -1903,13 +1914,13 @@ $" ISNULL(Convert(Varchar(20), pealt.InTime, 120), '-') pealtInTime,isnull(pealt
                     }
                     query = "INSERT INTO Tbl_Pass_Request" +
                             "(VehicleType,PassType,VehicleNumber,PassAmount,Validity,StartDate,EndDate,PassHolderName,CompanyName,Designation,ContactNo,EmailID,UserID,SiteID,DeviceID,SiteName,SiteTypename,CreateDateTime,Status,PassUniqueNumber) " +
-                            " VALUES('" + pass1.vehicleType + "','" + pass1.passType + "','" + pass1.vehno + "','" + pass1.passAmonut + "','" +
-                            pass1.passvalidity + "','" + pass1.startdate + "','" + pass1.Enddate + "','" + pass1.passholderName + "','" +
-                            pass1.passholdercompanyName + "','" + pass1.passholderdesignation + "','" + pass1.passholdercontact + "','" +
-                            pass1.passholderEmail + "','" + pass1.idUser + "','" + pass1.siteId + "','" + pass1.deviceId + "','" +
-                            pass1.siteName + "','" + pass1.siteType + "', getdate(), '1','" + pass1.PassNumber + "')";
+                            " VALUES(@vehicleType,@passType,@vehno,@passAmonut," +
+                            "@passvalidity,'" + pass1.startdate + "','" + pass1.Enddate + "',@passholderName," +
+                            "@passholdercompanyName,@passholderdesignation,@passholdercontact," +
+                            "@passholderEmail,@idUser,@siteId,@deviceId," +
+                            "@siteName,@siteType, getdate(), '1',@PassNumber)";
 
-                    if ((new SqlServerDataAccess()).SqlNonQueryExecutor(query, ref sResult) > 0)
+                    if ((new SqlServerDataAccess()).SqlNonQueryExecutor(query, ref sResult, values) > 0)
                     {
                         
                         status = true;
@@ -1933,11 +1944,11 @@ $" ISNULL(Convert(Varchar(20), pealt.InTime, 120), '-') pealtInTime,isnull(pealt
                     }
                     query = "INSERT INTO Tbl_Pass_Request" +
                              "(VehicleType,PassType,VehicleNumber,PassAmount,Validity,StartDate,EndDate,PassHolderName,CompanyName,Designation,ContactNo,EmailID,UserID,SiteID,DeviceID,SiteName,SiteTypename,CreateDateTime,Status,PassUniqueNumber) " +
-                             " VALUES('" + pass1.vehicleType + "','" + pass1.passType + "','" + pass1.vehno + "','" + pass1.passAmonut + "','" + pass1.passvalidity + "'," +
-                             "'" + pass1.startdate + "','" + pass1.Enddate + "','" + pass1.passholderName + "','" + pass1.passholdercompanyName + "','" + pass1.passholderdesignation + "','" + pass1.passholdercontact + "','" + pass1.passholderEmail + "'," +
-                             "'" + pass1.idUser + "','" + pass1.siteId + "','" + pass1.deviceId + "','" + pass1.siteName + "','" + pass1.siteType + "', getdate(), '1','" + pass1.PassNumber + "')";
+                             " VALUES(@vehicleType,@passType,@vehno,@passAmonut,@passvalidity," +
+                             "'" + pass1.startdate + "','" + pass1.Enddate + "',@passholderName,@passholdercompanyName,@passholderdesignation,@passholdercontact,@passholderEmail," +
+                             "@idUser,@siteId,@deviceId,@siteName,@siteType, getdate(), '1',@PassNumber)";
 
-                    if ((new SqlServerDataAccess()).SqlNonQueryExecutor(query, ref sResult) > 0)
+                    if ((new SqlServerDataAccess()).SqlNonQueryExecutor(query, ref sResult, values) > 0)
                     {
                         status = true;
                     }
@@ -2188,10 +2199,10 @@ $" ISNULL(Convert(Varchar(20), pealt.InTime, 120), '-') pealtInTime,isnull(pealt
                  "  JOIN TBL_HR hr on hr.User_id = req.UserID " +
           " left Join Tbl_Pass_Request as pass On pass.ID=req.PassID " +
         "   left join Tbl_Peanalty_Request as pealt On pealt.VehicleNumber=req.Vehicle_No " +
-        "   WHERE req.Vehicle_No like '%" + search + "%' AND CONVERT(VARCHAR(10), req.InTime,120) = '" + Convert.ToDateTime(today).ToString("yyyy-MM-dd") + "'";
+        "   WHERE req.Vehicle_No like @search AND CONVERT(VARCHAR(10), req.InTime,120) = '" + Convert.ToDateTime(today).ToString("yyyy-MM-dd") + "'";
 
                 DataTable dt = new DataTable();
-                dt = (new SqlServerDataAccess()).SqlQueryExecutor(query, ref sResult);
+                dt = (new SqlServerDataAccess()).SqlQueryExecutor(query, ref sResult, new SqlParameter("@search", "%" + search + "%"));
                 if (dt != null && dt.Rows.Count > 0)
                 {
                     Reprintlist = dt.AsEnumerable().Select(e => new ReprintRequestDetails()
@@ -2315,9 +2326,9 @@ $" ISNULL(Convert(Varchar(20), pealt.InTime, 120), '-') pealtInTime,isnull(pealt
                     inParking.isValidPass = "False";
                     inParking.isPassID = "0";
                     inParking.passvalidity = "Null";
-                    string query = "SELECT * FROM Tbl_Parking_Request WHERE ParkingReqId='" + inParking.idParkingRequest + "' and Status=0 ";
+                    string query = "SELECT * FROM Tbl_Parking_Request WHERE ParkingReqId=@idParkingRequest and Status=0 ";
 
-                    DataTable dt = new SqlServerDataAccess().SqlQueryExecutor(query, ref sResult);
+                    DataTable dt = new SqlServerDataAccess().SqlQueryExecutor(query, ref sResult, new SqlParameter("@idParkingRequest", inParking.idParkingRequest));
                     if (dt != null && dt.Rows.Count > 0)
                     {
                         inParking.idRate = Convert.ToInt32(dt.Rows[0]["Rate_Id"].ToString());
@@ -2521,9 +2532,9 @@ $" ISNULL(Convert(Varchar(20), pealt.InTime, 120), '-') pealtInTime,isnull(pealt
                 }
                 else if (inParking.startdate == inParking.Enddate)
                 {
-                    string query = "SELECT * FROM Tbl_Parking_Request WHERE ParkingReqId='" + inParking.idParkingRequest + "' and Status=0 ";
+                    string query = "SELECT * FROM Tbl_Parking_Request WHERE ParkingReqId=@idParkingRequest and Status=0 ";
 
-                    DataTable dt = new SqlServerDataAccess().SqlQueryExecutor(query, ref sResult);
+                    DataTable dt = new SqlServerDataAccess().SqlQueryExecutor(query, ref sResult, new SqlParameter("@idParkingRequest", inParking.idParkingRequest));
                     if (dt != null && dt.Rows.Count > 0)
                     {
                         inParking.idRate = Convert.ToInt32(dt.Rows[0]["Rate_Id"].ToString());
@@ -2753,9 +2764,9 @@ $" ISNULL(Convert(Varchar(20), pealt.InTime, 120), '-') pealtInTime,isnull(pealt
                 }
                 else
                 {
-                    string query = "SELECT * FROM Tbl_Parking_Request WHERE ParkingReqId='" + inParking.idParkingRequest + "' and Status=0 ";
+                    string query = "SELECT * FROM Tbl_Parking_Request WHERE ParkingReqId=@idParkingRequest and Status=0 ";
 
-                    DataTable dt = new SqlServerDataAccess().SqlQueryExecutor(query, ref sResult);
+                    DataTable dt = new SqlServerDataAccess().SqlQueryExecutor(query, ref sResult, new SqlParameter("@idParkingRequest", inParking.idParkingRequest));
                     if (dt != null && dt.Rows.Count > 0)
                     {
                         inParking.idRate = Convert.ToInt32(dt.Rows[0]["Rate_Id"].ToString());
@@ -3015,9 +3026,9 @@ $" ISNULL(Convert(Varchar(20), pealt.InTime, 120), '-') pealtInTime,isnull(pealt
             try
             {
                 DataTable dt = new DataTable();
-                string query = "SELECT Vehicle_No FROM Tbl_Parking_Request WHERE ParkingReqId= '" + ReceiptID + "'";
+                string query = "SELECT Vehicle_No FROM Tbl_Parking_Request WHERE ParkingReqId= @ReceiptID";
 
-                dt = (new SqlServerDataAccess()).SqlQueryExecutor(query, ref sResult);
+                dt = (new SqlServerDataAccess()).SqlQueryExecutor(query, ref sResult, new SqlParameter("@ReceiptID", ReceiptID));
                 if (dt != null && dt.Rows.Count > 0)
                 {
                     return dt.Rows[0]["Vehicle_No"].ToString();

@@ -9,15 +9,15 @@ public class LoginAndLookupTests
     string sResult = "";
 
     /// <summary>A site with one device and one active operator, as the login jobs find them.</summary>
-    static AppUserLogin Operator(int id, int siteType, string initials = "HBR")
+    static AppUserLogin Operator(int id, int siteType, string initials = "HBR", string name = "op")
     {
         StandIn.Add("INSERT INTO Tbl_Site (Site_ID, Site_Name, Address, SiteType, SiteTypename, Receipt_Initials, GSTNumber) VALUES (@p0, @p1, @p2, @p3, @p4, @p5, @p6)",
             id, "Harbour Lot " + id, id + " Quay St", siteType == 1, "Postpaid", initials, "GST" + id);
         StandIn.Add("INSERT INTO TBL_DEVICE (DeviceID, DeviceName, DeviceNumber, IMEINumber) VALUES (@p0, @p1, @p2, @p3)", id, "Gate " + id, "D-" + id, "IMEI-" + id);
         StandIn.Add("INSERT INTO Tbl_Mapping_Dev_Site_Emp (DeviceID, Site_ID) VALUES (@p0, @p0)", id);
-        StandIn.Add("INSERT INTO Tbl_HR (User_ID, UserLoginID, Password, User_Name, Mobil_No, Email_ID, Status) VALUES (@p0, @p1, 'pw', 'Op', '555', @p1, 1)", id, "op" + id + "@lot.example");
+        StandIn.Add("INSERT INTO Tbl_HR (User_ID, UserLoginID, Password, User_Name, Mobil_No, Email_ID, Status) VALUES (@p0, @p1, 'pw', 'Op', '555', @p1, 1)", id, name + id + "@lot.example");
         StandIn.Add("INSERT INTO Tbl_Mapping_Site_Employee (Site_ID, Emp_ID) VALUES (@p0, @p0)", id);
-        var user = new AppUserLogin { emailID = "op" + id + "@lot.example", password = "pw", imei = "IMEI-" + id };
+        var user = new AppUserLogin { emailID = name + id + "@lot.example", password = "pw", imei = "IMEI-" + id };
         string error = "";
         user.checkAppUserIsValidLoginCredentials(ref error);
         user.token = user.generateTokenForTheCustomer();
@@ -70,6 +70,13 @@ public class LoginAndLookupTests
         Assert.True(user.checkLoginStatus(ref sResult));
         Assert.True(user.logoutUser(ref sResult));
         Assert.False(user.checkLoginStatus(ref sResult));
+
+        // An apostrophe in the login is a value like any other.
+        var quoted = Operator(28, 0, name: "o'neil");
+        Assert.Equal("28", quoted.idCustomer);
+        quoted.checkSiteAndDeviceRegistrationDetailsForTheUser();
+        Assert.True(quoted.checkLoginStatus(ref sResult));
+        Assert.True(quoted.logoutUser(ref sResult));
     }
 
     [Fact]

@@ -33,6 +33,12 @@ public class PassAndPenaltyTests
         Assert.Equal((300.0, 3, "PN00001"), ((double)StandIn.Get("SELECT PenaltyAmount FROM Tbl_Peanalty_Request WHERE VehicleNumber = 'PEN-1'"),
             (int)StandIn.Get("SELECT No_of_penalty FROM Tbl_Peanalty_Request WHERE VehicleNumber = 'PEN-1'"), (string)StandIn.Get("SELECT PenaltyUniqueNumber FROM Tbl_Peanalty_Request WHERE VehicleNumber = 'PEN-1'")));
         Assert.False(login.savePenaltydetails(penalty, ref sResult));
+
+        StandIn.Add("INSERT INTO Tbl_Penalty (Penalty_ID, Penalty_Type, Charges, Reason, SiteID, Status) VALUES (3, @p0, 500, 'Licence', 61, 1)", "No driver's licence");
+        var licence = new PenaltyDetails { idUser = "61", siteId = "61", deviceId = "1", vehno = "PEN-2", penaltyType = "No driver's licence", no_of_time = "1", siteName = "Lot 61", siteType = "Postpaid", PenaltyNumber = "PN00002" };
+        licence.penaltyrate = login.getPenaltyrate("61", licence.penaltyType, ref sResult);
+        Assert.True(login.savePenaltydetails(licence, ref sResult));
+        Assert.Equal(500.0, StandIn.Get("SELECT PenaltyAmount FROM Tbl_Peanalty_Request WHERE VehicleNumber = 'PEN-2'"));
     }
 
     [Fact]
@@ -54,12 +60,17 @@ public class PassAndPenaltyTests
         Assert.True(login.savePassdetails(NewPass("PASS-30", "30"), ref sResult));
         Assert.Equal((DateTime.Today, DateTime.Today.AddDays(30), true), ((DateTime)Pass("StartDate", "PASS-30"), (DateTime)Pass("EndDate", "PASS-30"), (bool)Pass("Status", "PASS-30")));
         Assert.False(login.savePassdetails(NewPass("PASS-30", "30"), ref sResult));
+        var quoted = NewPass("PASS-OB", "30");
+        quoted.passholdercompanyName = "O'Reilly & Sons";
+        Assert.True(login.savePassdetails(quoted, ref sResult));
+        Assert.Equal("O'Reilly & Sons", Pass("CompanyName", "PASS-OB"));
 
         Assert.True(login.savePassdetails(NewPass("PASS-1", "1"), ref sResult));
         Assert.Equal(DateTime.Today, Pass("EndDate", "PASS-1"));
 
         var renewal = NewPass("PASS-30", "30", "2");
         renewal.expired = true;
+        renewal.passholderName = "Sean O'Brien";
         Assert.True(login.savePassdetails(renewal, ref sResult));
         Assert.Equal(2, StandIn.Get("SELECT COUNT(*) FROM Tbl_Pass_Request WHERE VehicleNumber = 'PASS-30'"));
 
