@@ -2267,10 +2267,10 @@ $" ISNULL(Convert(Varchar(20), pealt.InTime, 120), '-') pealtInTime,isnull(pealt
                  "  JOIN TBL_HR hr on hr.User_id = req.UserID " +
           " left Join Tbl_Pass_Request as pass On pass.ID=req.PassID " +
         "   left join Tbl_Peanalty_Request as pealt On pealt.VehicleNumber=req.Vehicle_No " +
-        "   WHERE req.UserID like '%" + userID + "%' AND CONVERT(VARCHAR(10), req.InTime,120) = '" + Convert.ToDateTime(today).ToString("yyyy-MM-dd") + "'";
+        "   WHERE req.UserID = @userID AND CONVERT(VARCHAR(10), req.InTime,120) = '" + Convert.ToDateTime(today).ToString("yyyy-MM-dd") + "'";
 
                 DataTable dt = new DataTable();
-                dt = (new SqlServerDataAccess()).SqlQueryExecutor(query, ref sResult);
+                dt = (new SqlServerDataAccess()).SqlQueryExecutor(query, ref sResult, new SqlParameter("@userID", userID));
                 if (dt != null && dt.Rows.Count > 0)
                 {
                     Userlist = dt.AsEnumerable().Select(e => new UserRequestDetails()

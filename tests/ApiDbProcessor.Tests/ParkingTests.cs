@@ -158,6 +158,7 @@ public class ParkingTests
         login.saveParkingInRequest(Site(46, "RE-46-A"), ref sResult);
         login.saveParkingInRequest(Vehicle(46, "RE-46-B"), ref sResult);
         ParkedFor("RE-46-B", TimeSpan.FromDays(2));
+        login.saveParkingInRequest(Site(146, "RE-146"), ref sResult); // user 146, whose id holds 46
 
         var reprint = new List<ReprintRequestDetails>();
         Assert.True(login.getReprintVehicleRequests(ref reprint, "re-46", ref sResult));
