@@ -2479,7 +2479,7 @@ $" ISNULL(Convert(Varchar(20), pealt.InTime, 120), '-') pealtInTime,isnull(pealt
                                 {
                                     inParking.SubsequentTime = "0";
                                 }
-                                if (duration >= (Int64)1440)              //1DAY = 24HRS=1440 MINS                                       
+                                if (duration >= (Int64)1440 && inParking.SubsequentTime != "0")              //1DAY = 24HRS=1440 MINS                                       
                                 {
                                     TimeSpan result = TimeSpan.FromHours(((duration - Int64.Parse(inParking.InitialTime)) / float.Parse(inParking.SubsequentTime)));
 
@@ -2704,7 +2704,7 @@ $" ISNULL(Convert(Varchar(20), pealt.InTime, 120), '-') pealtInTime,isnull(pealt
                                     hours = 0;
                                     minutes = 0;
 
-                                    if (duration >= (Int64)1440)              //1DAY = 24HRS=1440 MINS
+                                    if (duration >= (Int64)1440 && inParking.SubsequentTime != "0")              //1DAY = 24HRS=1440 MINS
                                     {
                                         TimeSpan result = TimeSpan.FromHours(((duration - Int64.Parse(inParking.InitialTime)) / float.Parse(inParking.SubsequentTime)));
                                         var fDays1 = result.Days;
@@ -2936,7 +2936,7 @@ $" ISNULL(Convert(Varchar(20), pealt.InTime, 120), '-') pealtInTime,isnull(pealt
                                     hours = 0;
                                     minutes = 0;
 
-                                    if (duration >= (Int64)1440)              //1DAY = 24HRS=1440 MINS
+                                    if (duration >= (Int64)1440 && inParking.SubsequentTime != "0")              //1DAY = 24HRS=1440 MINS
                                     {
                                         TimeSpan result = TimeSpan.FromHours(((duration - Int64.Parse(inParking.InitialTime)) / float.Parse(inParking.SubsequentTime)));
 

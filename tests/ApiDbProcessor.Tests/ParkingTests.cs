@@ -122,6 +122,15 @@ public class ParkingTests
         Assert.Equal("OUT-QR", login.getPakingIDVehicleNum(scanned.idParkingRequest, ref sResult));
         Assert.True(login.saveVehicleOutQRDetails(scanned, ref sResult));
         Assert.Equal((70.0, true), ((double)Row("ParkingAmount", "OUT-QR"), (bool)Row("Status", "OUT-QR")));
+
+        // Prepaid, over a day, with no subsequent time ("-", as getSubsequntTime gives for a rate with no slot): the initial amount.
+        login.saveParkingInRequest(Vehicle(44, "OUT-QR-PRE", "1"), ref sResult);
+        ParkedFor("OUT-QR-PRE", TimeSpan.FromHours(26));
+        var prepaid = Vehicle(44, null, "1");
+        prepaid.SubsequentTime = "-";
+        prepaid.idParkingRequest = login.getPakingIDReceipt("R-OUT-QR-PRE", ref sResult);
+        Assert.True(login.saveVehicleOutQRDetails(prepaid, ref sResult));
+        Assert.Equal((30.0, true), ((double)Row("ParkingAmount", "OUT-QR-PRE"), (bool)Row("Status", "OUT-QR-PRE")));
     }
 
     [Fact]
