@@ -216,7 +216,7 @@ namespace ApiDbProcessor.Model
 
                     DateTime strParseDate = Convert.ToDateTime(StartDate);
                     DateTime EnndateParse = Convert.ToDateTime(EndeDate);
-                    DateTime todaydate = Convert.ToDateTime(DateTime.Today.Date);
+                    DateTime todaydate = DateTime.Today;
                     DateTime yesterday = strParseDate.AddDays(1).AddSeconds(-1);
 
 
@@ -935,7 +935,7 @@ namespace ApiDbProcessor.Model
                                     hours = 0;
                                     minutes = 0;
 
-                                    if (duration >= (Int64)1440)              //1DAY = 24HRS=1440 MINS
+                                    if (duration >= 1440)              //1DAY = 24HRS=1440 MINS
                                     {
                                         TimeSpan result = TimeSpan.FromHours(((duration - Int64.Parse(inParking.InitialTime)) / float.Parse(inParking.SubsequentTime)));
 
@@ -949,7 +949,7 @@ namespace ApiDbProcessor.Model
 
                                         if (minutes > 0)
                                         {
-                                            hours = hours + (Int64)1;
+                                            hours = hours + 1;
                                         }
                                         int fNoOfSlots = Convert.ToInt32(hours) * int.Parse(inParking.SubsequentRate);
 
@@ -970,7 +970,7 @@ namespace ApiDbProcessor.Model
                                         minutes = fMinutes % 60;
                                         if (minutes > 0)
                                         {
-                                            hours = hours + (Int64)1;
+                                            hours = hours + 1;
                                         }
                                         int fNoOfSlots = Convert.ToInt32(hours) * int.Parse(inParking.SubsequentRate);
 
@@ -1026,7 +1026,7 @@ namespace ApiDbProcessor.Model
                                 hours = 0;
                                 minutes = 0;
 
-                                if (duration >= (Int64)1440)              //1DAY = 24HRS=1440 MINS                                       
+                                if (duration >= 1440)              //1DAY = 24HRS=1440 MINS                                       
                                 {
                                     float fAmount = float.Parse(inParking.InitialAmount);
                                     inParking.rate = Convert.ToString(fAmount);
@@ -1136,7 +1136,7 @@ namespace ApiDbProcessor.Model
                                         hours = 0;
                                         minutes = 0;
 
-                                        if (duration >= (Int64)1440)              //1DAY = 24HRS=1440 MINS
+                                        if (duration >= 1440)              //1DAY = 24HRS=1440 MINS
                                         {
                                             TimeSpan result = TimeSpan.FromHours(((duration - Int64.Parse(inParking.InitialTime)) / float.Parse(inParking.SubsequentTime)));
 
@@ -1150,7 +1150,7 @@ namespace ApiDbProcessor.Model
 
                                             if (minutes > 0)
                                             {
-                                                hours = hours + (Int64)1;
+                                                hours = hours + 1;
                                             }
                                             int fNoOfSlots = Convert.ToInt32(hours) * int.Parse(inParking.SubsequentRate);
 
@@ -1172,7 +1172,7 @@ namespace ApiDbProcessor.Model
                                             minutes = fMinutes % 60;
                                             if (minutes > 0)
                                             {
-                                                hours = hours + (Int64)1;
+                                                hours = hours + 1;
                                             }
                                             int fNoOfSlots = Convert.ToInt32(hours) * int.Parse(inParking.SubsequentRate);
 
@@ -1228,7 +1228,7 @@ namespace ApiDbProcessor.Model
                                     hours = 0;
                                     minutes = 0;
 
-                                    if (duration >= (Int64)1440)              //1DAY = 24HRS=1440 MINS
+                                    if (duration >= 1440)              //1DAY = 24HRS=1440 MINS
                                     {
                                         TimeSpan result = TimeSpan.FromHours(((duration - Int64.Parse(inParking.InitialTime)) / float.Parse(inParking.SubsequentTime)));
 
@@ -1242,7 +1242,7 @@ namespace ApiDbProcessor.Model
 
                                         if (minutes > 0)
                                         {
-                                            hours = hours + (Int64)1;
+                                            hours = hours + 1;
                                         }
                                         int fNoOfSlots = Convert.ToInt32(hours) * int.Parse(inParking.SubsequentRate);
 
@@ -1263,7 +1263,7 @@ namespace ApiDbProcessor.Model
                                         minutes = fMinutes % 60;
                                         if (minutes > 0)
                                         {
-                                            hours = hours + (Int64)1;
+                                            hours = hours + 1;
                                         }
                                         int fNoOfSlots = Convert.ToInt32(hours) * int.Parse(inParking.SubsequentRate);
 
@@ -1386,7 +1386,7 @@ namespace ApiDbProcessor.Model
                                         hours = 0;
                                         minutes = 0;
 
-                                        if (duration >= (Int64)1440)              //1DAY = 24HRS=1440 MINS
+                                        if (duration >= 1440)              //1DAY = 24HRS=1440 MINS
                                         {
                                             TimeSpan result = TimeSpan.FromHours(((duration - Int64.Parse(inParking.InitialTime)) / float.Parse(inParking.SubsequentTime)));
 
@@ -1400,7 +1400,7 @@ namespace ApiDbProcessor.Model
 
                                             if (minutes > 0)
                                             {
-                                                hours = hours + (Int64)1;
+                                                hours = hours + 1;
                                             }
                                             int fNoOfSlots = Convert.ToInt32(hours) * int.Parse(inParking.SubsequentRate);
 
@@ -1421,7 +1421,7 @@ namespace ApiDbProcessor.Model
                                             minutes = fMinutes % 60;
                                             if (minutes > 0)
                                             {
-                                                hours = hours + (Int64)1;
+                                                hours = hours + 1;
                                             }
                                             int fNoOfSlots = Convert.ToInt32(hours) * int.Parse(inParking.SubsequentRate);
 
@@ -1477,7 +1477,7 @@ namespace ApiDbProcessor.Model
                                     hours = 0;
                                     minutes = 0;
 
-                                    if (duration >= (Int64)1440)              //1DAY = 24HRS=1440 MINS
+                                    if (duration >= 1440)              //1DAY = 24HRS=1440 MINS
                                     {
                                         float fAmount = float.Parse(inParking.InitialAmount);
                                         inParking.rate = Convert.ToString(fAmount);
@@ -1635,7 +1635,7 @@ $" ISNULL(Convert(Varchar(20), pealt.InTime, 120), '-') pealtInTime,isnull(pealt
                 DateTime today = DateTime.Now.Date;
                 DataTable dt = new DataTable();
                 string query = "SELECT No_of_penalty,PenaltyType FROM Tbl_Peanalty_Request WHERE VehicleNumber=@vehno " +
-                " AND SiteID=@siteId AND DeviceID=@deviceId AND CONVERT(VARCHAR(10), Tbl_Peanalty_Request.InTime,120)='" + Convert.ToDateTime(today).ToString("yyyy-MM-dd") + "'";
+                " AND SiteID=@siteId AND DeviceID=@deviceId AND CONVERT(VARCHAR(10), Tbl_Peanalty_Request.InTime,120)='" + today.ToString("yyyy-MM-dd") + "'";
                 dt = (new SqlServerDataAccess()).SqlQueryExecutor(query, ref sResult, new SqlParameter("@vehno", penalty1.vehno), new SqlParameter("@siteId", penalty1.siteId), new SqlParameter("@deviceId", penalty1.deviceId));
 
                 if (dt != null && dt.Rows.Count > 0)
@@ -1880,7 +1880,7 @@ $" ISNULL(Convert(Varchar(20), pealt.InTime, 120), '-') pealtInTime,isnull(pealt
                 DataTable dt = new DataTable();
 
                 string query = "SELECT VehicleNumber,PassType,PassAmount FROM Tbl_Pass_Request WHERE VehicleNumber=@vehno " +
-                " AND SiteID=@siteId AND DeviceID=@deviceId AND CONVERT(VARCHAR(10), Tbl_Pass_Request.CreateDateTime,120)='" + Convert.ToDateTime(today).ToString("yyyy-MM-dd") + "'";
+                " AND SiteID=@siteId AND DeviceID=@deviceId AND CONVERT(VARCHAR(10), Tbl_Pass_Request.CreateDateTime,120)='" + today.ToString("yyyy-MM-dd") + "'";
                 dt = (new SqlServerDataAccess()).SqlQueryExecutor(query, ref sResult, new SqlParameter("@vehno", pass1.vehno), new SqlParameter("@siteId", pass1.siteId), new SqlParameter("@deviceId", pass1.deviceId));
                 // The request's values for the one INSERT below that runs.
                 SqlParameter[] values = { new SqlParameter("@vehicleType", pass1.vehicleType), new SqlParameter("@passType", pass1.passType), new SqlParameter("@vehno", pass1.vehno),
@@ -2199,7 +2199,7 @@ $" ISNULL(Convert(Varchar(20), pealt.InTime, 120), '-') pealtInTime,isnull(pealt
                  "  JOIN TBL_HR hr on hr.User_id = req.UserID " +
           " left Join Tbl_Pass_Request as pass On pass.ID=req.PassID " +
         "   left join Tbl_Peanalty_Request as pealt On pealt.VehicleNumber=req.Vehicle_No " +
-        "   WHERE req.Vehicle_No like @search AND CONVERT(VARCHAR(10), req.InTime,120) = '" + Convert.ToDateTime(today).ToString("yyyy-MM-dd") + "'";
+        "   WHERE req.Vehicle_No like @search AND CONVERT(VARCHAR(10), req.InTime,120) = '" + today.ToString("yyyy-MM-dd") + "'";
 
                 DataTable dt = new DataTable();
                 dt = (new SqlServerDataAccess()).SqlQueryExecutor(query, ref sResult, new SqlParameter("@search", "%" + search + "%"));
@@ -2267,7 +2267,7 @@ $" ISNULL(Convert(Varchar(20), pealt.InTime, 120), '-') pealtInTime,isnull(pealt
                  "  JOIN TBL_HR hr on hr.User_id = req.UserID " +
           " left Join Tbl_Pass_Request as pass On pass.ID=req.PassID " +
         "   left join Tbl_Peanalty_Request as pealt On pealt.VehicleNumber=req.Vehicle_No " +
-        "   WHERE req.UserID = @userID AND CONVERT(VARCHAR(10), req.InTime,120) = '" + Convert.ToDateTime(today).ToString("yyyy-MM-dd") + "'";
+        "   WHERE req.UserID = @userID AND CONVERT(VARCHAR(10), req.InTime,120) = '" + today.ToString("yyyy-MM-dd") + "'";
 
                 DataTable dt = new DataTable();
                 dt = (new SqlServerDataAccess()).SqlQueryExecutor(query, ref sResult, new SqlParameter("@userID", userID));
@@ -2382,7 +2382,7 @@ $" ISNULL(Convert(Varchar(20), pealt.InTime, 120), '-') pealtInTime,isnull(pealt
                                     hours = 0;
                                     minutes = 0;
 
-                                    if (duration >= (Int64)1440)              //1DAY = 24HRS=1440 MINS
+                                    if (duration >= 1440)              //1DAY = 24HRS=1440 MINS
                                     {
                                         TimeSpan result = TimeSpan.FromHours(((duration - Int64.Parse(inParking.InitialTime)) / float.Parse(inParking.SubsequentTime)));
 
@@ -2396,7 +2396,7 @@ $" ISNULL(Convert(Varchar(20), pealt.InTime, 120), '-') pealtInTime,isnull(pealt
 
                                         if (minutes > 0)
                                         {
-                                            hours = hours + (Int64)1;
+                                            hours = hours + 1;
                                         }
                                         int fNoOfSlots = Convert.ToInt32(hours) * int.Parse(inParking.SubsequentRate);
 
@@ -2417,7 +2417,7 @@ $" ISNULL(Convert(Varchar(20), pealt.InTime, 120), '-') pealtInTime,isnull(pealt
                                         minutes = fMinutes % 60;
                                         if (minutes > 0)
                                         {
-                                            hours = hours + (Int64)1;
+                                            hours = hours + 1;
                                         }
                                         int fNoOfSlots = Convert.ToInt32(hours) * int.Parse(inParking.SubsequentRate);
 
@@ -2479,7 +2479,7 @@ $" ISNULL(Convert(Varchar(20), pealt.InTime, 120), '-') pealtInTime,isnull(pealt
                                 {
                                     inParking.SubsequentTime = "0";
                                 }
-                                if (duration >= (Int64)1440 && inParking.SubsequentTime != "0")              //1DAY = 24HRS=1440 MINS                                       
+                                if (duration >= 1440 && inParking.SubsequentTime != "0")              //1DAY = 24HRS=1440 MINS                                       
                                 {
                                     TimeSpan result = TimeSpan.FromHours(((duration - Int64.Parse(inParking.InitialTime)) / float.Parse(inParking.SubsequentTime)));
 
@@ -2493,7 +2493,7 @@ $" ISNULL(Convert(Varchar(20), pealt.InTime, 120), '-') pealtInTime,isnull(pealt
 
                                     if (minutes > 0)
                                     {
-                                        hours = hours + (Int64)1;
+                                        hours = hours + 1;
                                     }
                                     int fNoOfSlots = Convert.ToInt32(hours) * int.Parse(inParking.SubsequentRate);
 
@@ -2609,7 +2609,7 @@ $" ISNULL(Convert(Varchar(20), pealt.InTime, 120), '-') pealtInTime,isnull(pealt
                                         hours = 0;
                                         minutes = 0;
 
-                                        if (duration >= (Int64)1440)              //1DAY = 24HRS=1440 MINS
+                                        if (duration >= 1440)              //1DAY = 24HRS=1440 MINS
                                         {
                                             TimeSpan result = TimeSpan.FromHours(((duration - Int64.Parse(inParking.InitialTime)) / float.Parse(inParking.SubsequentTime)));
 
@@ -2623,7 +2623,7 @@ $" ISNULL(Convert(Varchar(20), pealt.InTime, 120), '-') pealtInTime,isnull(pealt
 
                                             if (minutes > 0)
                                             {
-                                                hours = hours + (Int64)1;
+                                                hours = hours + 1;
                                             }
                                             int fNoOfSlots = Convert.ToInt32(hours) * int.Parse(inParking.SubsequentRate);
 
@@ -2644,7 +2644,7 @@ $" ISNULL(Convert(Varchar(20), pealt.InTime, 120), '-') pealtInTime,isnull(pealt
                                             minutes = fMinutes % 60;
                                             if (minutes > 0)
                                             {
-                                                hours = hours + (Int64)1;
+                                                hours = hours + 1;
                                             }
                                             int fNoOfSlots = Convert.ToInt32(hours) * int.Parse(inParking.SubsequentRate);
 
@@ -2704,7 +2704,7 @@ $" ISNULL(Convert(Varchar(20), pealt.InTime, 120), '-') pealtInTime,isnull(pealt
                                     hours = 0;
                                     minutes = 0;
 
-                                    if (duration >= (Int64)1440 && inParking.SubsequentTime != "0")              //1DAY = 24HRS=1440 MINS
+                                    if (duration >= 1440 && inParking.SubsequentTime != "0")              //1DAY = 24HRS=1440 MINS
                                     {
                                         TimeSpan result = TimeSpan.FromHours(((duration - Int64.Parse(inParking.InitialTime)) / float.Parse(inParking.SubsequentTime)));
                                         var fDays1 = result.Days;
@@ -2717,7 +2717,7 @@ $" ISNULL(Convert(Varchar(20), pealt.InTime, 120), '-') pealtInTime,isnull(pealt
 
                                         if (minutes > 0)
                                         {
-                                            hours = hours + (Int64)1;
+                                            hours = hours + 1;
                                         }
                                         int fNoOfSlots = Convert.ToInt32(hours) * int.Parse(inParking.SubsequentRate);
 
@@ -2841,7 +2841,7 @@ $" ISNULL(Convert(Varchar(20), pealt.InTime, 120), '-') pealtInTime,isnull(pealt
                                         hours = 0;
                                         minutes = 0;
 
-                                        if (duration >= (Int64)1440)              //1DAY = 24HRS=1440 MINS
+                                        if (duration >= 1440)              //1DAY = 24HRS=1440 MINS
                                         {
                                             TimeSpan result = TimeSpan.FromHours(((duration - Int64.Parse(inParking.InitialTime)) / float.Parse(inParking.SubsequentTime)));
 
@@ -2855,7 +2855,7 @@ $" ISNULL(Convert(Varchar(20), pealt.InTime, 120), '-') pealtInTime,isnull(pealt
 
                                             if (minutes > 0)
                                             {
-                                                hours = hours + (Int64)1;
+                                                hours = hours + 1;
                                             }
                                             int fNoOfSlots = Convert.ToInt32(hours) * int.Parse(inParking.SubsequentRate);
 
@@ -2876,7 +2876,7 @@ $" ISNULL(Convert(Varchar(20), pealt.InTime, 120), '-') pealtInTime,isnull(pealt
                                             minutes = fMinutes % 60;
                                             if (minutes > 0)
                                             {
-                                                hours = hours + (Int64)1;
+                                                hours = hours + 1;
                                             }
                                             int fNoOfSlots = Convert.ToInt32(hours) * int.Parse(inParking.SubsequentRate);
 
@@ -2936,7 +2936,7 @@ $" ISNULL(Convert(Varchar(20), pealt.InTime, 120), '-') pealtInTime,isnull(pealt
                                     hours = 0;
                                     minutes = 0;
 
-                                    if (duration >= (Int64)1440 && inParking.SubsequentTime != "0")              //1DAY = 24HRS=1440 MINS
+                                    if (duration >= 1440 && inParking.SubsequentTime != "0")              //1DAY = 24HRS=1440 MINS
                                     {
                                         TimeSpan result = TimeSpan.FromHours(((duration - Int64.Parse(inParking.InitialTime)) / float.Parse(inParking.SubsequentTime)));
 
@@ -2950,7 +2950,7 @@ $" ISNULL(Convert(Varchar(20), pealt.InTime, 120), '-') pealtInTime,isnull(pealt
 
                                         if (minutes > 0)
                                         {
-                                            hours = hours + (Int64)1;
+                                            hours = hours + 1;
                                         }
                                         int fNoOfSlots = Convert.ToInt32(hours) * int.Parse(inParking.SubsequentRate);
 
@@ -3048,13 +3048,13 @@ $" ISNULL(Convert(Varchar(20), pealt.InTime, 120), '-') pealtInTime,isnull(pealt
                 usercntlist = new List<UserSaleDetails1>();
                 string query = "select Tbl_Peanalty_Request.PenaltyType As ParkingType,COUNT(Tbl_Peanalty_Request.No_of_penalty) AS NoofCount,\n"+
  " SUM(isnull((Convert(float,Tbl_Peanalty_Request.PenaltyAmount)),'0')) AS Amount from Tbl_Peanalty_Request \n"+
- " where CONVERT(VARCHAR(10), Tbl_Peanalty_Request.InTime,120)='" + Convert.ToDateTime(today).ToString("yyyy-MM-dd") + "'\n"+
+ " where CONVERT(VARCHAR(10), Tbl_Peanalty_Request.InTime,120)='" + today.ToString("yyyy-MM-dd") + "'\n"+
  " AND Tbl_Peanalty_Request.UserID=" + userID + "\n"+
   " Group by PenaltyType\n"+
   " Union \n"+
  " select Distinct(Tbl_Pass_Request.PassType),COUNT(Tbl_Pass_Request.ID) AS PassCount,\n"+
  " SUM(isnull((Convert(float,Tbl_Pass_Request.PassAmount)),'0')) AS Amount from Tbl_Pass_Request\n"+
- " where CONVERT(VARCHAR(10), Tbl_Pass_Request.CreateDateTime,120)='" + Convert.ToDateTime(today).ToString("yyyy-MM-dd") + "'\n"+
+ " where CONVERT(VARCHAR(10), Tbl_Pass_Request.CreateDateTime,120)='" + today.ToString("yyyy-MM-dd") + "'\n"+
  " AND Tbl_Pass_Request.UserID=" + userID + "\n"+
   " Group by PassType\n"+
   " Union\n"+
@@ -3062,7 +3062,7 @@ $" ISNULL(Convert(Varchar(20), pealt.InTime, 120), '-') pealtInTime,isnull(pealt
  " SUM(isnull((Convert(float,Tbl_Parking_Request.ParkingAmount)),'0'))AS Amount FROM Tbl_Parking_Request\n"+
  " Inner Join Tbl_VehicleTypes ON Tbl_VehicleTypes.ID=Tbl_Parking_Request.VehicleTypeId\n"+
  " where Tbl_Parking_Request.PassID = 0 \n"+
- " AND CONVERT(VARCHAR(10), Tbl_Parking_Request.InTime,120)='" + Convert.ToDateTime(today).ToString("yyyy-MM-dd") + "'\n"+
+ " AND CONVERT(VARCHAR(10), Tbl_Parking_Request.InTime,120)='" + today.ToString("yyyy-MM-dd") + "'\n"+
  " AND UserId=" + userID + "\n"+
  " Group by Vehicles_Type";
 
@@ -3097,13 +3097,13 @@ $" ISNULL(Convert(Varchar(20), pealt.InTime, 120), '-') pealtInTime,isnull(pealt
                 sitecntlist = new List<SiteSaleDetails1>();
                 string query = "select Tbl_Peanalty_Request.PenaltyType As ParkingType,COUNT(Tbl_Peanalty_Request.No_of_penalty) AS NoofCount,\n" +
  " SUM(isnull((Convert(float,Tbl_Peanalty_Request.PenaltyAmount)),'0')) AS Amount from Tbl_Peanalty_Request \n" +
- " where CONVERT(VARCHAR(10), Tbl_Peanalty_Request.InTime,120)='" + Convert.ToDateTime(today).ToString("yyyy-MM-dd") + "'\n" +
+ " where CONVERT(VARCHAR(10), Tbl_Peanalty_Request.InTime,120)='" + today.ToString("yyyy-MM-dd") + "'\n" +
  " AND Tbl_Peanalty_Request.SiteID=" + siteID + "\n" +
   " Group by PenaltyType\n" +
   " Union \n" +
  " select Distinct(Tbl_Pass_Request.PassType),COUNT(Tbl_Pass_Request.ID) AS PassCount,\n" +
  " SUM(isnull((Convert(float,Tbl_Pass_Request.PassAmount)),'0')) AS Amount from Tbl_Pass_Request\n" +
- " where CONVERT(VARCHAR(10), Tbl_Pass_Request.CreateDateTime,120)='" + Convert.ToDateTime(today).ToString("yyyy-MM-dd") + "'\n" +
+ " where CONVERT(VARCHAR(10), Tbl_Pass_Request.CreateDateTime,120)='" + today.ToString("yyyy-MM-dd") + "'\n" +
  " AND Tbl_Pass_Request.SiteID=" + siteID + "\n" +
   " Group by PassType\n" +
   " Union\n" +
@@ -3111,7 +3111,7 @@ $" ISNULL(Convert(Varchar(20), pealt.InTime, 120), '-') pealtInTime,isnull(pealt
  " SUM(isnull((Convert(float,Tbl_Parking_Request.ParkingAmount)),'0'))AS Amount FROM Tbl_Parking_Request\n" +
  " Inner Join Tbl_VehicleTypes ON Tbl_VehicleTypes.ID=Tbl_Parking_Request.VehicleTypeId\n" +
  " where Tbl_Parking_Request.PassID = 0 \n" +
- " AND CONVERT(VARCHAR(10), Tbl_Parking_Request.InTime,120)='" + Convert.ToDateTime(today).ToString("yyyy-MM-dd") + "'\n" +
+ " AND CONVERT(VARCHAR(10), Tbl_Parking_Request.InTime,120)='" + today.ToString("yyyy-MM-dd") + "'\n" +
  " AND Site_Id=" + siteID + "\n" +
  " Group by Vehicles_Type";
 
