@@ -111,7 +111,6 @@ namespace ApiDbProcessor
             // The static mutex is shared by every instance, so only one transactional statement
             // runs at a time across the process.
             mutexExecute.WaitOne();
-            SqlConnection cConnection = new SqlConnection();
             bool bStatus = false;
 
             SqlCommand command = new SqlCommand();
@@ -246,7 +245,7 @@ namespace ApiDbProcessor
         private bool SetConnectionNonQuery(ref SqlCommand command, ref string sResult)
         {
             bool bStatus = true;
-            SqlConnection cConnection = new SqlConnection();
+            SqlConnection cConnection;
             bStatus = AssignConnection(out cConnection, ref sResult);
             if (bStatus)
             {
@@ -273,13 +272,11 @@ namespace ApiDbProcessor
         private bool SetConnectionQuery(ref SqlCommand command, ref string sResult)
         {
             bool bStatus = true;
-            SqlConnection cConnection = new SqlConnection();
+            SqlConnection cConnection;
             bStatus = AssignConnection(out cConnection, ref sResult);
             if (bStatus)
             {
-                bStatus = false;
                 command.Connection = cConnection;
-                bStatus = true;
             }
             return bStatus;
         }

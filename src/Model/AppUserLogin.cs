@@ -209,7 +209,6 @@ namespace ApiDbProcessor.Model
                 if (dt1 != null && dt1.Rows.Count > 0)
                 {
 
-                    string type = dt1.Rows[0]["VehicleType"].ToString();
                     StartDate = dt1.Rows[0]["StartDate"].ToString();
                     string EndeDate = dt1.Rows[0]["EndDate"].ToString();
                     passid = dt1.Rows[0]["ID"].ToString();
@@ -663,12 +662,8 @@ namespace ApiDbProcessor.Model
                     else if (inParking.startdate == inParking.Enddate)
                     {
                         var Parse_inTime = Convert.ToDateTime(inParking.inTime);
-                        string date = Parse_inTime.ToString("yyyy/MM/dd");
                         var Parse_startdate = Convert.ToDateTime(inParking.startdate);
-                        var Parse_EndDate = Convert.ToDateTime(inParking.Enddate);
-                        var Parse_date = Convert.ToDateTime(date);
-                        var Tomorrow_Date = Parse_startdate.AddDays(1);
-                        var FormatTomorow_Date = Tomorrow_Date.AddSeconds(-1);
+                        var FormatTomorow_Date = Parse_startdate.AddDays(1).AddSeconds(-1);
                         if (Parse_inTime <= FormatTomorow_Date)
                         {
                             inParking.isValidPass = "true";
@@ -770,12 +765,8 @@ namespace ApiDbProcessor.Model
                     else if (inParking.startdate == inParking.Enddate)
                     {
                         var Parse_inTime = Convert.ToDateTime(inParking.inTime);
-                        string date = Parse_inTime.ToString("yyyy/MM/dd");
                         var Parse_startdate = Convert.ToDateTime(inParking.startdate);
-                        var Parse_EndDate = Convert.ToDateTime(inParking.Enddate);
-                        var Parse_date = Convert.ToDateTime(date);
-                        var Tomorrow_Date = Parse_startdate.AddDays(1);
-                        var FormatTomorow_Date = Tomorrow_Date.AddSeconds(-1);
+                        var FormatTomorow_Date = Parse_startdate.AddDays(1).AddSeconds(-1);
                         if (Parse_inTime <= FormatTomorow_Date)
                         {
                             inParking.isValidPass = "true";
@@ -980,7 +971,6 @@ namespace ApiDbProcessor.Model
                                     }
                                     else                        //below 01:00 if only Initial Time = 25 Mins (25mins< Initial 1hr)
                                     {
-                                        Int64 fDuration = (Int64.Parse(inParking.InitialTime));
                                         float fAmount = float.Parse(inParking.InitialAmount);
                                         inParking.rate = Convert.ToString(fAmount);
                                     }
@@ -1038,7 +1028,6 @@ namespace ApiDbProcessor.Model
                                 }
                                 else                        //below 01:00 if only Initial Time = 25 Mins (25mins< Initial 1hr)
                                 {
-                                    Int64 fDuration = (Int64.Parse(inParking.InitialTime));
                                     float fAmount = float.Parse(inParking.InitialAmount);
                                     inParking.rate = Convert.ToString(fAmount);
                                 }
@@ -1073,12 +1062,8 @@ namespace ApiDbProcessor.Model
                         inParking.vehType = dt.Rows[0]["Veh_Type"].ToString();
                         inParking.receiptNumber = dt.Rows[0]["Receipt_No"].ToString();
 
-                        var strParseDate = Convert.ToDateTime(inParking.inTime);
                         var EnndateParse = Convert.ToDateTime(inParking.outTime);
-                        var date = strParseDate.ToString("yyyy/MM/dd");
                         var startdateParse = Convert.ToDateTime(inParking.startdate);
-                        var enddateParse = Convert.ToDateTime(inParking.Enddate);
-                        var todaydate = Convert.ToDateTime(date);
                         var yesterday = startdateParse.AddDays(1).AddSeconds(-1);
                         if (EnndateParse <= yesterday)
                         {
@@ -1182,7 +1167,6 @@ namespace ApiDbProcessor.Model
                                         }
                                         else                        //below 01:00 if only Initial Time = 25 Mins (25mins< Initial 1hr)
                                         {
-                                            Int64 fDuration = (Int64.Parse(inParking.InitialTime));
                                             float fAmount = float.Parse(inParking.InitialAmount);
                                             inParking.rate = Convert.ToString(fAmount);
                                         }
@@ -1274,7 +1258,6 @@ namespace ApiDbProcessor.Model
                                     }
                                     else                        //below 01:00 if only Initial Time = 25 Mins (25mins< Initial 1hr)
                                     {
-                                        Int64 fDuration = (Int64.Parse(inParking.InitialTime));
                                         float fAmount = float.Parse(inParking.InitialAmount);
                                         inParking.rate = Convert.ToString(fAmount);
                                     }
@@ -1324,12 +1307,10 @@ namespace ApiDbProcessor.Model
                         inParking.receiptNumber = dt.Rows[0]["Receipt_No"].ToString();
 
                         var strParseDate = Convert.ToDateTime(inParking.inTime);
-                        var EnndateParse = Convert.ToDateTime(inParking.outTime);
                         var date = strParseDate.ToString("yyyy/MM/dd");
                         var startdateParse = Convert.ToDateTime(inParking.startdate);
                         var enddateParse = Convert.ToDateTime(inParking.Enddate);
                         var todaydate = Convert.ToDateTime(date);
-                        var yesterday = startdateParse.AddDays(1).AddSeconds(-1);
                         if ((startdateParse.Date <= todaydate.Date) && (enddateParse.Date >= todaydate.Date))
                         {
                             inParking.isValidPass = "true";
@@ -1431,7 +1412,6 @@ namespace ApiDbProcessor.Model
                                         }
                                         else                        //below 01:00 if only Initial Time = 25 Mins (25mins< Initial 1hr)
                                         {
-                                            Int64 fDuration = (Int64.Parse(inParking.InitialTime));
                                             float fAmount = float.Parse(inParking.InitialAmount);
                                             inParking.rate = Convert.ToString(fAmount);
                                         }
@@ -1489,7 +1469,6 @@ namespace ApiDbProcessor.Model
                                     }
                                     else                        //below 01:00 if only Initial Time = 25 Mins (25mins< Initial 1hr)
                                     {
-                                        Int64 fDuration = (Int64.Parse(inParking.InitialTime));
                                         float fAmount = float.Parse(inParking.InitialAmount);
                                         inParking.rate = Convert.ToString(fAmount);
                                     }
@@ -1599,9 +1578,6 @@ $" ISNULL(Convert(Varchar(20), pealt.InTime, 120), '-') pealtInTime,isnull(pealt
             }
             catch (Exception ex)
             {
-                var msg = ex.Message;
-                System.Diagnostics.StackTrace st = new System.Diagnostics.StackTrace(ex, true);
-                int linenumber = st.GetFrame(st.FrameCount - 1).GetFileLineNumber();
                 return false;
             }
         }
@@ -1640,8 +1616,6 @@ $" ISNULL(Convert(Varchar(20), pealt.InTime, 120), '-') pealtInTime,isnull(pealt
 
                 if (dt != null && dt.Rows.Count > 0)
                 {
-                    string sNOP = dt.Rows[0]["No_of_penalty"].ToString();
-                    string sPT = dt.Rows[0]["PenaltyType"].ToString();
                     status = false;
                 }
                 else
@@ -1891,9 +1865,6 @@ $" ISNULL(Convert(Varchar(20), pealt.InTime, 120), '-') pealtInTime,isnull(pealt
                     new SqlParameter("@siteType", pass1.siteType), new SqlParameter("@PassNumber", pass1.PassNumber) };
                 if (dt != null && dt.Rows.Count > 0)
                 {
-                    string sVN = dt.Rows[0]["VehicleNumber"].ToString();
-                    string sPT = dt.Rows[0]["PassType"].ToString();
-                    string sPA = dt.Rows[0]["PassAmount"].ToString();
                     status = false;
                 }
                 else if ((pass1.expired == false) && (pass1.passID == "0"))
@@ -2241,9 +2212,6 @@ $" ISNULL(Convert(Varchar(20), pealt.InTime, 120), '-') pealtInTime,isnull(pealt
             }
             catch (Exception ex)
             {
-                var msg = ex.Message;
-                System.Diagnostics.StackTrace st = new System.Diagnostics.StackTrace(ex, true);
-                int linenumber = st.GetFrame(st.FrameCount - 1).GetFileLineNumber();
                 return false;
             }
         }
@@ -2309,9 +2277,6 @@ $" ISNULL(Convert(Varchar(20), pealt.InTime, 120), '-') pealtInTime,isnull(pealt
             }
             catch (Exception ex)
             {
-                var msg = ex.Message;
-                System.Diagnostics.StackTrace st = new System.Diagnostics.StackTrace(ex, true);
-                int linenumber = st.GetFrame(st.FrameCount - 1).GetFileLineNumber();
                 return false;
             }
         }
@@ -2427,7 +2392,6 @@ $" ISNULL(Convert(Varchar(20), pealt.InTime, 120), '-') pealtInTime,isnull(pealt
                                     }
                                     else                        //below 01:00 if only Initial Time = 25 Mins (25mins< Initial 1hr)
                                     {
-                                        Int64 fDuration = (Int64.Parse(inParking.InitialTime));
                                         float fAmount = float.Parse(inParking.InitialAmount);
                                         inParking.rate = Convert.ToString(fAmount);
                                     }
@@ -2508,7 +2472,6 @@ $" ISNULL(Convert(Varchar(20), pealt.InTime, 120), '-') pealtInTime,isnull(pealt
                                 }
                                 else                        //below 01:00 if only Initial Time = 25 Mins (25mins< Initial 1hr)
                                 {
-                                    Int64 fDuration = (Int64.Parse(inParking.InitialTime));
                                     float fAmount = float.Parse(inParking.InitialAmount);
                                     inParking.rate = Convert.ToString(fAmount);
                                 }
@@ -2546,12 +2509,8 @@ $" ISNULL(Convert(Varchar(20), pealt.InTime, 120), '-') pealtInTime,isnull(pealt
                         inParking.vehType = dt.Rows[0]["Veh_Type"].ToString();
                         inParking.receiptNumber = dt.Rows[0]["Receipt_No"].ToString();
 
-                        var strParseDate = Convert.ToDateTime(inParking.inTime);
                         var EnndateParse = Convert.ToDateTime(inParking.outTime);
-                        var date = strParseDate.ToString("yyyy/MM/dd");
                         var startdateParse = Convert.ToDateTime(inParking.startdate);
-                        var enddateParse = Convert.ToDateTime(inParking.Enddate);
-                        var todaydate = Convert.ToDateTime(date);
                         var yesterday = startdateParse.AddDays(1).AddSeconds(-1);
                         if (EnndateParse <= yesterday)
                         {
@@ -2654,7 +2613,6 @@ $" ISNULL(Convert(Varchar(20), pealt.InTime, 120), '-') pealtInTime,isnull(pealt
                                         }
                                         else                        //below 01:00 if only Initial Time = 25 Mins (25mins< Initial 1hr)
                                         {
-                                            Int64 fDuration = (Int64.Parse(inParking.InitialTime));
                                             float fAmount = float.Parse(inParking.InitialAmount);
                                             inParking.rate = Convert.ToString(fAmount);
                                         }
@@ -2732,7 +2690,6 @@ $" ISNULL(Convert(Varchar(20), pealt.InTime, 120), '-') pealtInTime,isnull(pealt
                                     }
                                     else                        //below 01:00 if only Initial Time = 25 Mins (25mins< Initial 1hr)
                                     {
-                                        Int64 fDuration = (Int64.Parse(inParking.InitialTime));
                                         float fAmount = float.Parse(inParking.InitialAmount);
                                         inParking.rate = Convert.ToString(fAmount);
                                     }
@@ -2779,12 +2736,10 @@ $" ISNULL(Convert(Varchar(20), pealt.InTime, 120), '-') pealtInTime,isnull(pealt
                         inParking.receiptNumber = dt.Rows[0]["Receipt_No"].ToString();
 
                         var strParseDate = Convert.ToDateTime(inParking.inTime);
-                        var EnndateParse = Convert.ToDateTime(inParking.outTime);
                         var date = strParseDate.ToString("yyyy/MM/dd");
                         var startdateParse = Convert.ToDateTime(inParking.startdate);
                         var enddateParse = Convert.ToDateTime(inParking.Enddate);
                         var todaydate = Convert.ToDateTime(date);
-                        var yesterday = startdateParse.AddDays(1).AddSeconds(-1);
                         if ((startdateParse.Date <= todaydate.Date) && (enddateParse.Date >= todaydate.Date))
                         {
                             inParking.isValidPass = "true";
@@ -2886,7 +2841,6 @@ $" ISNULL(Convert(Varchar(20), pealt.InTime, 120), '-') pealtInTime,isnull(pealt
                                         }
                                         else                        //below 01:00 if only Initial Time = 25 Mins (25mins< Initial 1hr)
                                         {
-                                            Int64 fDuration = (Int64.Parse(inParking.InitialTime));
                                             float fAmount = float.Parse(inParking.InitialAmount);
                                             inParking.rate = Convert.ToString(fAmount);
                                         }
@@ -2965,7 +2919,6 @@ $" ISNULL(Convert(Varchar(20), pealt.InTime, 120), '-') pealtInTime,isnull(pealt
                                     }
                                     else                        //below 01:00 if only Initial Time = 25 Mins (25mins< Initial 1hr)
                                     {
-                                        Int64 fDuration = (Int64.Parse(inParking.InitialTime));
                                         float fAmount = float.Parse(inParking.InitialAmount);
                                         inParking.rate = Convert.ToString(fAmount);
                                     }
@@ -3082,9 +3035,6 @@ $" ISNULL(Convert(Varchar(20), pealt.InTime, 120), '-') pealtInTime,isnull(pealt
             }
             catch (Exception ex)
             {
-                var msg = ex.Message;
-                System.Diagnostics.StackTrace st = new System.Diagnostics.StackTrace(ex, true);
-                int linenumber = st.GetFrame(st.FrameCount - 1).GetFileLineNumber();
                 return false;
             }
         }
@@ -3131,9 +3081,6 @@ $" ISNULL(Convert(Varchar(20), pealt.InTime, 120), '-') pealtInTime,isnull(pealt
             }
             catch (Exception ex)
             {
-                var msg = ex.Message;
-                System.Diagnostics.StackTrace st = new System.Diagnostics.StackTrace(ex, true);
-                int linenumber = st.GetFrame(st.FrameCount - 1).GetFileLineNumber();
                 return false;
             }
         }
