@@ -210,16 +210,16 @@ namespace ApiDbProcessor.Model
                 {
 
                     StartDate = dt1.Rows[0]["StartDate"].ToString();
-                    string EndeDate = dt1.Rows[0]["EndDate"].ToString();
+                    string EndDate = dt1.Rows[0]["EndDate"].ToString();
                     passid = dt1.Rows[0]["ID"].ToString();
 
-                    DateTime strParseDate = Convert.ToDateTime(StartDate);
-                    DateTime EnndateParse = Convert.ToDateTime(EndeDate);
+                    DateTime startdateParse = Convert.ToDateTime(StartDate);
+                    DateTime enddateParse = Convert.ToDateTime(EndDate);
                     DateTime todaydate = DateTime.Today;
-                    DateTime yesterday = strParseDate.AddDays(1).AddSeconds(-1);
+                    DateTime startdateEnd = startdateParse.AddDays(1).AddSeconds(-1);
 
 
-                    if (strParseDate == yesterday)
+                    if (startdateParse == startdateEnd)
                     {
 
                         string query1 = "UPDATE Tbl_Pass_Request SET STATUS='FALSE',PassExpiredDate=getdate() where Tbl_Pass_Request.VehicleNumber='" + vehicleno + "' " +
@@ -227,7 +227,7 @@ namespace ApiDbProcessor.Model
                         (new SqlServerDataAccess()).SqlNonQueryExecutor(query1, ref sResult);
                         status = true;
                     }
-                    else if (EnndateParse <= todaydate)
+                    else if (enddateParse <= todaydate)
                     {
                         string query2 = "UPDATE Tbl_Pass_Request SET STATUS='FALSE',PassExpiredDate=getdate() where Tbl_Pass_Request.VehicleNumber='" + vehicleno + "' " +
                        "and ID = '" + passid + "'";
@@ -663,8 +663,8 @@ namespace ApiDbProcessor.Model
                     {
                         var Parse_inTime = Convert.ToDateTime(inParking.inTime);
                         var Parse_startdate = Convert.ToDateTime(inParking.startdate);
-                        var FormatTomorow_Date = Parse_startdate.AddDays(1).AddSeconds(-1);
-                        if (Parse_inTime <= FormatTomorow_Date)
+                        var startdateEnd = Parse_startdate.AddDays(1).AddSeconds(-1);
+                        if (Parse_inTime <= startdateEnd)
                         {
                             inParking.isValidPass = "true";
 
@@ -766,8 +766,8 @@ namespace ApiDbProcessor.Model
                     {
                         var Parse_inTime = Convert.ToDateTime(inParking.inTime);
                         var Parse_startdate = Convert.ToDateTime(inParking.startdate);
-                        var FormatTomorow_Date = Parse_startdate.AddDays(1).AddSeconds(-1);
-                        if (Parse_inTime <= FormatTomorow_Date)
+                        var startdateEnd = Parse_startdate.AddDays(1).AddSeconds(-1);
+                        if (Parse_inTime <= startdateEnd)
                         {
                             inParking.isValidPass = "true";
 
@@ -942,10 +942,10 @@ namespace ApiDbProcessor.Model
                                         {
                                             hours = hours + 1;
                                         }
-                                        int fNoOfSlots = Convert.ToInt32(hours) * int.Parse(inParking.SubsequentRate);
+                                        int subsequentAmount = Convert.ToInt32(hours) * int.Parse(inParking.SubsequentRate);
 
                                         //Subsequent Amount = Max Hours * Subsequent Rate
-                                        float fAmount = float.Parse(inParking.InitialAmount) + fNoOfSlots;
+                                        float fAmount = float.Parse(inParking.InitialAmount) + subsequentAmount;
                                         inParking.rate = Convert.ToString(fAmount);
                                     }
                                     else if (duration >= fTime)                  //fTime = 01:00;Initial 1hr  1hr - 59mins
@@ -963,10 +963,10 @@ namespace ApiDbProcessor.Model
                                         {
                                             hours = hours + 1;
                                         }
-                                        int fNoOfSlots = Convert.ToInt32(hours) * int.Parse(inParking.SubsequentRate);
+                                        int subsequentAmount = Convert.ToInt32(hours) * int.Parse(inParking.SubsequentRate);
 
                                         //Subsequent Amount = Max Hours * Subsequent Rate
-                                        float fAmount = float.Parse(inParking.InitialAmount) + fNoOfSlots;
+                                        float fAmount = float.Parse(inParking.InitialAmount) + subsequentAmount;
                                         inParking.rate = Convert.ToString(fAmount);
                                     }
                                     else                        //below 01:00 if only Initial Time = 25 Mins (25mins< Initial 1hr)
@@ -1062,10 +1062,10 @@ namespace ApiDbProcessor.Model
                         inParking.vehType = dt.Rows[0]["Veh_Type"].ToString();
                         inParking.receiptNumber = dt.Rows[0]["Receipt_No"].ToString();
 
-                        var EnndateParse = Convert.ToDateTime(inParking.outTime);
+                        var outtimeParse = Convert.ToDateTime(inParking.outTime);
                         var startdateParse = Convert.ToDateTime(inParking.startdate);
-                        var yesterday = startdateParse.AddDays(1).AddSeconds(-1);
-                        if (EnndateParse <= yesterday)
+                        var startdateEnd = startdateParse.AddDays(1).AddSeconds(-1);
+                        if (outtimeParse <= startdateEnd)
                         {
                             inParking.isValidPass = "true";
                             inParking.isPassID = getpassID(inParking.vehNo, inParking.vehType, ref sResult);
@@ -1137,11 +1137,11 @@ namespace ApiDbProcessor.Model
                                             {
                                                 hours = hours + 1;
                                             }
-                                            int fNoOfSlots = Convert.ToInt32(hours) * int.Parse(inParking.SubsequentRate);
+                                            int subsequentAmount = Convert.ToInt32(hours) * int.Parse(inParking.SubsequentRate);
 
 
                                             //Subsequent Amount = Max Hours * Subsequent Rate
-                                            float fAmount = float.Parse(inParking.InitialAmount) + fNoOfSlots;
+                                            float fAmount = float.Parse(inParking.InitialAmount) + subsequentAmount;
                                             inParking.rate = Convert.ToString(fAmount);
                                         }
                                         else if (duration >= fTime)                  //fTime = 01:00;Initial 1hr  1hr - 59mins
@@ -1159,10 +1159,10 @@ namespace ApiDbProcessor.Model
                                             {
                                                 hours = hours + 1;
                                             }
-                                            int fNoOfSlots = Convert.ToInt32(hours) * int.Parse(inParking.SubsequentRate);
+                                            int subsequentAmount = Convert.ToInt32(hours) * int.Parse(inParking.SubsequentRate);
 
                                             //Subsequent Amount = Max Hours * Subsequent Rate
-                                            float fAmount = float.Parse(inParking.InitialAmount) + fNoOfSlots;
+                                            float fAmount = float.Parse(inParking.InitialAmount) + subsequentAmount;
                                             inParking.rate = Convert.ToString(fAmount);
                                         }
                                         else                        //below 01:00 if only Initial Time = 25 Mins (25mins< Initial 1hr)
@@ -1228,10 +1228,10 @@ namespace ApiDbProcessor.Model
                                         {
                                             hours = hours + 1;
                                         }
-                                        int fNoOfSlots = Convert.ToInt32(hours) * int.Parse(inParking.SubsequentRate);
+                                        int subsequentAmount = Convert.ToInt32(hours) * int.Parse(inParking.SubsequentRate);
 
                                         //Subsequent Amount = Max Hours * Subsequent Rate
-                                        float fAmount = float.Parse(inParking.InitialAmount) + fNoOfSlots;
+                                        float fAmount = float.Parse(inParking.InitialAmount) + subsequentAmount;
                                         inParking.rate = Convert.ToString(fAmount);
                                     }
                                     else if (duration >= fTime)                  //fTime = 01:00;Initial 1hr  1hr - 59mins
@@ -1249,11 +1249,11 @@ namespace ApiDbProcessor.Model
                                         {
                                             hours = hours + 1;
                                         }
-                                        int fNoOfSlots = Convert.ToInt32(hours) * int.Parse(inParking.SubsequentRate);
+                                        int subsequentAmount = Convert.ToInt32(hours) * int.Parse(inParking.SubsequentRate);
 
 
                                         //Subsequent Amount = Max Hours * Subsequent Rate
-                                        float fAmount = float.Parse(inParking.InitialAmount) + fNoOfSlots;
+                                        float fAmount = float.Parse(inParking.InitialAmount) + subsequentAmount;
                                         inParking.rate = Convert.ToString(fAmount);
                                     }
                                     else                        //below 01:00 if only Initial Time = 25 Mins (25mins< Initial 1hr)
@@ -1306,12 +1306,12 @@ namespace ApiDbProcessor.Model
                         inParking.vehType = dt.Rows[0]["Veh_Type"].ToString();
                         inParking.receiptNumber = dt.Rows[0]["Receipt_No"].ToString();
 
-                        var strParseDate = Convert.ToDateTime(inParking.inTime);
-                        var date = strParseDate.ToString("yyyy/MM/dd");
+                        var intimeParse = Convert.ToDateTime(inParking.inTime);
+                        var date = intimeParse.ToString("yyyy/MM/dd");
                         var startdateParse = Convert.ToDateTime(inParking.startdate);
                         var enddateParse = Convert.ToDateTime(inParking.Enddate);
-                        var todaydate = Convert.ToDateTime(date);
-                        if ((startdateParse.Date <= todaydate.Date) && (enddateParse.Date >= todaydate.Date))
+                        var indateParse = Convert.ToDateTime(date);
+                        if ((startdateParse.Date <= indateParse.Date) && (enddateParse.Date >= indateParse.Date))
                         {
                             inParking.isValidPass = "true";
                             inParking.isPassID = getpassID(inParking.vehNo, inParking.vehType, ref sResult);
@@ -1383,10 +1383,10 @@ namespace ApiDbProcessor.Model
                                             {
                                                 hours = hours + 1;
                                             }
-                                            int fNoOfSlots = Convert.ToInt32(hours) * int.Parse(inParking.SubsequentRate);
+                                            int subsequentAmount = Convert.ToInt32(hours) * int.Parse(inParking.SubsequentRate);
 
                                             //Subsequent Amount = Max Hours * Subsequent Rate
-                                            float fAmount = float.Parse(inParking.InitialAmount) + fNoOfSlots;
+                                            float fAmount = float.Parse(inParking.InitialAmount) + subsequentAmount;
                                             inParking.rate = Convert.ToString(fAmount);
                                         }
                                         else if (duration >= fTime)                  //fTime = 01:00;Initial 1hr  1hr - 59mins
@@ -1404,10 +1404,10 @@ namespace ApiDbProcessor.Model
                                             {
                                                 hours = hours + 1;
                                             }
-                                            int fNoOfSlots = Convert.ToInt32(hours) * int.Parse(inParking.SubsequentRate);
+                                            int subsequentAmount = Convert.ToInt32(hours) * int.Parse(inParking.SubsequentRate);
 
                                             //Subsequent Amount = Max Hours * Subsequent Rate
-                                            float fAmount = float.Parse(inParking.InitialAmount) + fNoOfSlots;
+                                            float fAmount = float.Parse(inParking.InitialAmount) + subsequentAmount;
                                             inParking.rate = Convert.ToString(fAmount);
                                         }
                                         else                        //below 01:00 if only Initial Time = 25 Mins (25mins< Initial 1hr)
@@ -1603,7 +1603,7 @@ $" ISNULL(Convert(Varchar(20), pealt.InTime, 120), '-') pealtInTime,isnull(pealt
         }
 
 
-        public bool savePenaltydetails(PenaltyDetails penalty1, ref string sResult)
+        public bool savePenaltydetails(PenaltyDetails penalty, ref string sResult)
         {
             bool status = false;
             try
@@ -1612,7 +1612,7 @@ $" ISNULL(Convert(Varchar(20), pealt.InTime, 120), '-') pealtInTime,isnull(pealt
                 DataTable dt = new DataTable();
                 string query = "SELECT No_of_penalty,PenaltyType FROM Tbl_Peanalty_Request WHERE VehicleNumber=@vehno " +
                 " AND SiteID=@siteId AND DeviceID=@deviceId AND CONVERT(VARCHAR(10), Tbl_Peanalty_Request.InTime,120)='" + today.ToString("yyyy-MM-dd") + "'";
-                dt = (new SqlServerDataAccess()).SqlQueryExecutor(query, ref sResult, new SqlParameter("@vehno", penalty1.vehno), new SqlParameter("@siteId", penalty1.siteId), new SqlParameter("@deviceId", penalty1.deviceId));
+                dt = (new SqlServerDataAccess()).SqlQueryExecutor(query, ref sResult, new SqlParameter("@vehno", penalty.vehno), new SqlParameter("@siteId", penalty.siteId), new SqlParameter("@deviceId", penalty.deviceId));
 
                 if (dt != null && dt.Rows.Count > 0)
                 {
@@ -1620,19 +1620,19 @@ $" ISNULL(Convert(Varchar(20), pealt.InTime, 120), '-') pealtInTime,isnull(pealt
                 }
                 else
                 {
-                    int penaltytimes = Convert.ToInt32(penalty1.no_of_time);
-                    float penaltyAmount = float.Parse(penalty1.penaltyrate) * penaltytimes;
-                    penalty1.amount = Convert.ToString(penaltyAmount);
+                    int penaltytimes = Convert.ToInt32(penalty.no_of_time);
+                    float penaltyAmount = float.Parse(penalty.penaltyrate) * penaltytimes;
+                    penalty.amount = Convert.ToString(penaltyAmount);
                     query = "INSERT INTO Tbl_Peanalty_Request" +
                   "(VehicleNumber,PenaltyType,PenaltyRate,No_of_penalty,SiteName,PenaltyAmount,SiteID,UserID,DeviceID,InTime,Status,Sitetypename,PenaltyUniqueNumber) " +
                   " VALUES(@vehno,@penaltyType,@penaltyrate,'" + penaltytimes.ToString() + "'," +
                   "@siteName," +
-                  "'" + penalty1.amount + "',@siteId,@idUser," +
+                  "'" + penalty.amount + "',@siteId,@idUser," +
                   "@deviceId, getdate(), '1' ,@siteType,@PenaltyNumber)";
-                    if ((new SqlServerDataAccess()).SqlNonQueryExecutor(query, ref sResult, new SqlParameter("@vehno", penalty1.vehno), new SqlParameter("@penaltyType", penalty1.penaltyType),
-                        new SqlParameter("@penaltyrate", penalty1.penaltyrate), new SqlParameter("@siteName", penalty1.siteName), new SqlParameter("@siteId", penalty1.siteId),
-                        new SqlParameter("@idUser", penalty1.idUser), new SqlParameter("@deviceId", penalty1.deviceId), new SqlParameter("@siteType", penalty1.siteType),
-                        new SqlParameter("@PenaltyNumber", penalty1.PenaltyNumber)) > 0) status = true;
+                    if ((new SqlServerDataAccess()).SqlNonQueryExecutor(query, ref sResult, new SqlParameter("@vehno", penalty.vehno), new SqlParameter("@penaltyType", penalty.penaltyType),
+                        new SqlParameter("@penaltyrate", penalty.penaltyrate), new SqlParameter("@siteName", penalty.siteName), new SqlParameter("@siteId", penalty.siteId),
+                        new SqlParameter("@idUser", penalty.idUser), new SqlParameter("@deviceId", penalty.deviceId), new SqlParameter("@siteType", penalty.siteType),
+                        new SqlParameter("@PenaltyNumber", penalty.PenaltyNumber)) > 0) status = true;
                 }
 
             }
@@ -1704,12 +1704,12 @@ $" ISNULL(Convert(Varchar(20), pealt.InTime, 120), '-') pealtInTime,isnull(pealt
             return status;
         }
 
-        public string getPassAmountdetails(string siteId, string penaltyType, string vehicleType, ref string sResult)
+        public string getPassAmountdetails(string siteId, string passType, string vehicleType, ref string sResult)
         {
             try
             {
                 DataTable dt = new DataTable();
-                string query = "SELECT Amount FROM Tbl_Pass WHERE Pass_Type='" + penaltyType + "' AND Vehicle_Type='" + vehicleType + "' AND SiteID = " + long.Parse(siteId);
+                string query = "SELECT Amount FROM Tbl_Pass WHERE Pass_Type='" + passType + "' AND Vehicle_Type='" + vehicleType + "' AND SiteID = " + long.Parse(siteId);
 
                 dt = (new SqlServerDataAccess()).SqlQueryExecutor(query, ref sResult);
                 if (dt != null && dt.Rows.Count > 0)
@@ -1748,12 +1748,12 @@ $" ISNULL(Convert(Varchar(20), pealt.InTime, 120), '-') pealtInTime,isnull(pealt
         }
 
 
-        public string getPassValiditydetails(string siteId, string penaltyType, string vehicleType, ref string sResult)
+        public string getPassValiditydetails(string siteId, string passType, string vehicleType, ref string sResult)
         {
             try
             {
                 DataTable dt = new DataTable();
-                string query = "SELECT Validity FROM Tbl_Pass WHERE Pass_Type='" + penaltyType + "' AND Vehicle_Type='" + vehicleType + "' AND SiteID = " + long.Parse(siteId);
+                string query = "SELECT Validity FROM Tbl_Pass WHERE Pass_Type='" + passType + "' AND Vehicle_Type='" + vehicleType + "' AND SiteID = " + long.Parse(siteId);
 
                 dt = (new SqlServerDataAccess()).SqlQueryExecutor(query, ref sResult);
                 if (dt != null && dt.Rows.Count > 0)
@@ -1767,12 +1767,12 @@ $" ISNULL(Convert(Varchar(20), pealt.InTime, 120), '-') pealtInTime,isnull(pealt
             return "-";
         }
 
-        public string getPassValidityDays(string siteId, string penaltyType, string vehicleType, ref string sResult)
+        public string getPassValidityDays(string siteId, string passType, string vehicleType, ref string sResult)
         {
             try
             {
                 DataTable dt = new DataTable();
-                string query = "SELECT ValidityDays FROM Tbl_Pass WHERE Pass_Type='" + penaltyType + "' AND Vehicle_Type='" + vehicleType + "' AND SiteID = " + long.Parse(siteId);
+                string query = "SELECT ValidityDays FROM Tbl_Pass WHERE Pass_Type='" + passType + "' AND Vehicle_Type='" + vehicleType + "' AND SiteID = " + long.Parse(siteId);
 
                 dt = (new SqlServerDataAccess()).SqlQueryExecutor(query, ref sResult);
                 if (dt != null && dt.Rows.Count > 0)
@@ -1845,7 +1845,7 @@ $" ISNULL(Convert(Varchar(20), pealt.InTime, 120), '-') pealtInTime,isnull(pealt
             return status;
         }
 
-        public bool savePassdetails(PassDetails pass1, ref string sResult)
+        public bool savePassdetails(PassDetails pass, ref string sResult)
         {
             bool status = false;
             try
@@ -1855,38 +1855,38 @@ $" ISNULL(Convert(Varchar(20), pealt.InTime, 120), '-') pealtInTime,isnull(pealt
 
                 string query = "SELECT VehicleNumber,PassType,PassAmount FROM Tbl_Pass_Request WHERE VehicleNumber=@vehno " +
                 " AND SiteID=@siteId AND DeviceID=@deviceId AND CONVERT(VARCHAR(10), Tbl_Pass_Request.CreateDateTime,120)='" + today.ToString("yyyy-MM-dd") + "'";
-                dt = (new SqlServerDataAccess()).SqlQueryExecutor(query, ref sResult, new SqlParameter("@vehno", pass1.vehno), new SqlParameter("@siteId", pass1.siteId), new SqlParameter("@deviceId", pass1.deviceId));
+                dt = (new SqlServerDataAccess()).SqlQueryExecutor(query, ref sResult, new SqlParameter("@vehno", pass.vehno), new SqlParameter("@siteId", pass.siteId), new SqlParameter("@deviceId", pass.deviceId));
                 // The request's values for the one INSERT below that runs.
-                SqlParameter[] values = { new SqlParameter("@vehicleType", pass1.vehicleType), new SqlParameter("@passType", pass1.passType), new SqlParameter("@vehno", pass1.vehno),
-                    new SqlParameter("@passAmonut", pass1.passAmonut), new SqlParameter("@passvalidity", pass1.passvalidity), new SqlParameter("@passholderName", pass1.passholderName),
-                    new SqlParameter("@passholdercompanyName", pass1.passholdercompanyName), new SqlParameter("@passholderdesignation", pass1.passholderdesignation),
-                    new SqlParameter("@passholdercontact", pass1.passholdercontact), new SqlParameter("@passholderEmail", pass1.passholderEmail), new SqlParameter("@idUser", pass1.idUser),
-                    new SqlParameter("@siteId", pass1.siteId), new SqlParameter("@deviceId", pass1.deviceId), new SqlParameter("@siteName", pass1.siteName),
-                    new SqlParameter("@siteType", pass1.siteType), new SqlParameter("@PassNumber", pass1.PassNumber) };
+                SqlParameter[] values = { new SqlParameter("@vehicleType", pass.vehicleType), new SqlParameter("@passType", pass.passType), new SqlParameter("@vehno", pass.vehno),
+                    new SqlParameter("@passAmonut", pass.passAmonut), new SqlParameter("@passvalidity", pass.passvalidity), new SqlParameter("@passholderName", pass.passholderName),
+                    new SqlParameter("@passholdercompanyName", pass.passholdercompanyName), new SqlParameter("@passholderdesignation", pass.passholderdesignation),
+                    new SqlParameter("@passholdercontact", pass.passholdercontact), new SqlParameter("@passholderEmail", pass.passholderEmail), new SqlParameter("@idUser", pass.idUser),
+                    new SqlParameter("@siteId", pass.siteId), new SqlParameter("@deviceId", pass.deviceId), new SqlParameter("@siteName", pass.siteName),
+                    new SqlParameter("@siteType", pass.siteType), new SqlParameter("@PassNumber", pass.PassNumber) };
                 if (dt != null && dt.Rows.Count > 0)
                 {
                     status = false;
                 }
-                else if ((pass1.expired == false) && (pass1.passID == "0"))
+                else if ((pass.expired == false) && (pass.passID == "0"))
                 {
-                    DateTime strParseDate = Convert.ToDateTime(pass1.startdate);
-                    int valiDays = Convert.ToInt32(pass1.passValiditydays);
+                    DateTime startdateParse = Convert.ToDateTime(pass.startdate);
+                    int valiDays = Convert.ToInt32(pass.passValiditydays);
                     if (valiDays == 1)
                     {
-                        pass1.startdate = strParseDate.ToString("yyyy/MM/dd");
-                        pass1.Enddate = strParseDate.ToString("yyyy/MM/dd");
+                        pass.startdate = startdateParse.ToString("yyyy/MM/dd");
+                        pass.Enddate = startdateParse.ToString("yyyy/MM/dd");
 
                     }
                     else
                     {
-                        var EnndateParse = strParseDate.AddDays(valiDays);
-                        pass1.startdate = strParseDate.ToString("yyyy/MM/dd");
-                        pass1.Enddate = EnndateParse.ToString("yyyy/MM/dd");
+                        var enddateParse = startdateParse.AddDays(valiDays);
+                        pass.startdate = startdateParse.ToString("yyyy/MM/dd");
+                        pass.Enddate = enddateParse.ToString("yyyy/MM/dd");
                     }
                     query = "INSERT INTO Tbl_Pass_Request" +
                             "(VehicleType,PassType,VehicleNumber,PassAmount,Validity,StartDate,EndDate,PassHolderName,CompanyName,Designation,ContactNo,EmailID,UserID,SiteID,DeviceID,SiteName,SiteTypename,CreateDateTime,Status,PassUniqueNumber) " +
                             " VALUES(@vehicleType,@passType,@vehno,@passAmonut," +
-                            "@passvalidity,'" + pass1.startdate + "','" + pass1.Enddate + "',@passholderName," +
+                            "@passvalidity,'" + pass.startdate + "','" + pass.Enddate + "',@passholderName," +
                             "@passholdercompanyName,@passholderdesignation,@passholdercontact," +
                             "@passholderEmail,@idUser,@siteId,@deviceId," +
                             "@siteName,@siteType, getdate(), '1',@PassNumber)";
@@ -1898,25 +1898,25 @@ $" ISNULL(Convert(Varchar(20), pealt.InTime, 120), '-') pealtInTime,isnull(pealt
                     }
 
                 }
-                else if ((pass1.expired == true) && (pass1.passID == "0"))
+                else if ((pass.expired == true) && (pass.passID == "0"))
                 {
-                    DateTime strParseDate = Convert.ToDateTime(pass1.startdate);
-                    int valiDays = Convert.ToInt32(pass1.passValiditydays);
+                    DateTime startdateParse = Convert.ToDateTime(pass.startdate);
+                    int valiDays = Convert.ToInt32(pass.passValiditydays);
                     if (valiDays == 1)
                     {
-                        pass1.startdate = strParseDate.ToString("yyyy/MM/dd");
-                        pass1.Enddate = strParseDate.ToString("yyyy/MM/dd");
+                        pass.startdate = startdateParse.ToString("yyyy/MM/dd");
+                        pass.Enddate = startdateParse.ToString("yyyy/MM/dd");
                     }
                     else
                     {
-                        var EnndateParse = strParseDate.AddDays(valiDays);
-                        pass1.startdate = strParseDate.ToString("yyyy/MM/dd");
-                        pass1.Enddate = EnndateParse.ToString("yyyy/MM/dd");
+                        var enddateParse = startdateParse.AddDays(valiDays);
+                        pass.startdate = startdateParse.ToString("yyyy/MM/dd");
+                        pass.Enddate = enddateParse.ToString("yyyy/MM/dd");
                     }
                     query = "INSERT INTO Tbl_Pass_Request" +
                              "(VehicleType,PassType,VehicleNumber,PassAmount,Validity,StartDate,EndDate,PassHolderName,CompanyName,Designation,ContactNo,EmailID,UserID,SiteID,DeviceID,SiteName,SiteTypename,CreateDateTime,Status,PassUniqueNumber) " +
                              " VALUES(@vehicleType,@passType,@vehno,@passAmonut,@passvalidity," +
-                             "'" + pass1.startdate + "','" + pass1.Enddate + "',@passholderName,@passholdercompanyName,@passholderdesignation,@passholdercontact,@passholderEmail," +
+                             "'" + pass.startdate + "','" + pass.Enddate + "',@passholderName,@passholdercompanyName,@passholderdesignation,@passholdercontact,@passholderEmail," +
                              "@idUser,@siteId,@deviceId,@siteName,@siteType, getdate(), '1',@PassNumber)";
 
                     if ((new SqlServerDataAccess()).SqlNonQueryExecutor(query, ref sResult, values) > 0)
@@ -2363,10 +2363,10 @@ $" ISNULL(Convert(Varchar(20), pealt.InTime, 120), '-') pealtInTime,isnull(pealt
                                         {
                                             hours = hours + 1;
                                         }
-                                        int fNoOfSlots = Convert.ToInt32(hours) * int.Parse(inParking.SubsequentRate);
+                                        int subsequentAmount = Convert.ToInt32(hours) * int.Parse(inParking.SubsequentRate);
 
                                         //Subsequent Amount = Max Hours * Subsequent Rate
-                                        float fAmount = float.Parse(inParking.InitialAmount) + fNoOfSlots;
+                                        float fAmount = float.Parse(inParking.InitialAmount) + subsequentAmount;
                                         inParking.rate = Convert.ToString(fAmount);
                                     }
                                     else if (duration >= fTime)                  //fTime = 01:00;Initial 1hr  1hr - 59mins
@@ -2384,10 +2384,10 @@ $" ISNULL(Convert(Varchar(20), pealt.InTime, 120), '-') pealtInTime,isnull(pealt
                                         {
                                             hours = hours + 1;
                                         }
-                                        int fNoOfSlots = Convert.ToInt32(hours) * int.Parse(inParking.SubsequentRate);
+                                        int subsequentAmount = Convert.ToInt32(hours) * int.Parse(inParking.SubsequentRate);
 
                                         //Subsequent Amount = Max Hours * Subsequent Rate
-                                        float fAmount = float.Parse(inParking.InitialAmount) + fNoOfSlots;
+                                        float fAmount = float.Parse(inParking.InitialAmount) + subsequentAmount;
                                         inParking.rate = Convert.ToString(fAmount);
                                     }
                                     else                        //below 01:00 if only Initial Time = 25 Mins (25mins< Initial 1hr)
@@ -2459,10 +2459,10 @@ $" ISNULL(Convert(Varchar(20), pealt.InTime, 120), '-') pealtInTime,isnull(pealt
                                     {
                                         hours = hours + 1;
                                     }
-                                    int fNoOfSlots = Convert.ToInt32(hours) * int.Parse(inParking.SubsequentRate);
+                                    int subsequentAmount = Convert.ToInt32(hours) * int.Parse(inParking.SubsequentRate);
 
                                     //Subsequent Amount = Max Hours * Subsequent Rate
-                                    float fAmount = float.Parse(inParking.InitialAmount) + fNoOfSlots;
+                                    float fAmount = float.Parse(inParking.InitialAmount) + subsequentAmount;
                                     inParking.rate = Convert.ToString(fAmount);
                                 }
                                 else if (duration >= fTime)                  //fTime = 01:00;Initial 1hr  1hr - 59mins
@@ -2509,10 +2509,10 @@ $" ISNULL(Convert(Varchar(20), pealt.InTime, 120), '-') pealtInTime,isnull(pealt
                         inParking.vehType = dt.Rows[0]["Veh_Type"].ToString();
                         inParking.receiptNumber = dt.Rows[0]["Receipt_No"].ToString();
 
-                        var EnndateParse = Convert.ToDateTime(inParking.outTime);
+                        var outtimeParse = Convert.ToDateTime(inParking.outTime);
                         var startdateParse = Convert.ToDateTime(inParking.startdate);
-                        var yesterday = startdateParse.AddDays(1).AddSeconds(-1);
-                        if (EnndateParse <= yesterday)
+                        var startdateEnd = startdateParse.AddDays(1).AddSeconds(-1);
+                        if (outtimeParse <= startdateEnd)
                         {
                             inParking.isValidPass = "true";
                             inParking.isPassID = getpassID(inParking.vehNo, inParking.vehType, ref sResult);
@@ -2584,10 +2584,10 @@ $" ISNULL(Convert(Varchar(20), pealt.InTime, 120), '-') pealtInTime,isnull(pealt
                                             {
                                                 hours = hours + 1;
                                             }
-                                            int fNoOfSlots = Convert.ToInt32(hours) * int.Parse(inParking.SubsequentRate);
+                                            int subsequentAmount = Convert.ToInt32(hours) * int.Parse(inParking.SubsequentRate);
 
                                             //Subsequent Amount = Max Hours * Subsequent Rate
-                                            float fAmount = float.Parse(inParking.InitialAmount) + fNoOfSlots;
+                                            float fAmount = float.Parse(inParking.InitialAmount) + subsequentAmount;
                                             inParking.rate = Convert.ToString(fAmount);
                                         }
                                         else if (duration >= fTime)                  //fTime = 01:00;Initial 1hr  1hr - 59mins
@@ -2605,10 +2605,10 @@ $" ISNULL(Convert(Varchar(20), pealt.InTime, 120), '-') pealtInTime,isnull(pealt
                                             {
                                                 hours = hours + 1;
                                             }
-                                            int fNoOfSlots = Convert.ToInt32(hours) * int.Parse(inParking.SubsequentRate);
+                                            int subsequentAmount = Convert.ToInt32(hours) * int.Parse(inParking.SubsequentRate);
 
                                             //Subsequent Amount = Max Hours * Subsequent Rate
-                                            float fAmount = float.Parse(inParking.InitialAmount) + fNoOfSlots;
+                                            float fAmount = float.Parse(inParking.InitialAmount) + subsequentAmount;
                                             inParking.rate = Convert.ToString(fAmount);
                                         }
                                         else                        //below 01:00 if only Initial Time = 25 Mins (25mins< Initial 1hr)
@@ -2677,10 +2677,10 @@ $" ISNULL(Convert(Varchar(20), pealt.InTime, 120), '-') pealtInTime,isnull(pealt
                                         {
                                             hours = hours + 1;
                                         }
-                                        int fNoOfSlots = Convert.ToInt32(hours) * int.Parse(inParking.SubsequentRate);
+                                        int subsequentAmount = Convert.ToInt32(hours) * int.Parse(inParking.SubsequentRate);
 
                                         //Subsequent Amount = Max Hours * Subsequent Rate
-                                        float fAmount = float.Parse(inParking.InitialAmount) + fNoOfSlots;
+                                        float fAmount = float.Parse(inParking.InitialAmount) + subsequentAmount;
                                         inParking.rate = Convert.ToString(fAmount);
                                     }
                                     else if (duration >= fTime)                  //fTime = 01:00;Initial 1hr  1hr - 59mins
@@ -2735,12 +2735,12 @@ $" ISNULL(Convert(Varchar(20), pealt.InTime, 120), '-') pealtInTime,isnull(pealt
                         inParking.vehType = dt.Rows[0]["Veh_Type"].ToString();
                         inParking.receiptNumber = dt.Rows[0]["Receipt_No"].ToString();
 
-                        var strParseDate = Convert.ToDateTime(inParking.inTime);
-                        var date = strParseDate.ToString("yyyy/MM/dd");
+                        var intimeParse = Convert.ToDateTime(inParking.inTime);
+                        var date = intimeParse.ToString("yyyy/MM/dd");
                         var startdateParse = Convert.ToDateTime(inParking.startdate);
                         var enddateParse = Convert.ToDateTime(inParking.Enddate);
-                        var todaydate = Convert.ToDateTime(date);
-                        if ((startdateParse.Date <= todaydate.Date) && (enddateParse.Date >= todaydate.Date))
+                        var indateParse = Convert.ToDateTime(date);
+                        if ((startdateParse.Date <= indateParse.Date) && (enddateParse.Date >= indateParse.Date))
                         {
                             inParking.isValidPass = "true";
                             inParking.isPassID = getpassID(inParking.vehNo, inParking.vehType, ref sResult);
@@ -2812,10 +2812,10 @@ $" ISNULL(Convert(Varchar(20), pealt.InTime, 120), '-') pealtInTime,isnull(pealt
                                             {
                                                 hours = hours + 1;
                                             }
-                                            int fNoOfSlots = Convert.ToInt32(hours) * int.Parse(inParking.SubsequentRate);
+                                            int subsequentAmount = Convert.ToInt32(hours) * int.Parse(inParking.SubsequentRate);
 
                                             //Subsequent Amount = Max Hours * Subsequent Rate
-                                            float fAmount = float.Parse(inParking.InitialAmount) + fNoOfSlots;
+                                            float fAmount = float.Parse(inParking.InitialAmount) + subsequentAmount;
                                             inParking.rate = Convert.ToString(fAmount);
                                         }
                                         else if (duration >= fTime)                  //fTime = 01:00;Initial 1hr  1hr - 59mins
@@ -2833,10 +2833,10 @@ $" ISNULL(Convert(Varchar(20), pealt.InTime, 120), '-') pealtInTime,isnull(pealt
                                             {
                                                 hours = hours + 1;
                                             }
-                                            int fNoOfSlots = Convert.ToInt32(hours) * int.Parse(inParking.SubsequentRate);
+                                            int subsequentAmount = Convert.ToInt32(hours) * int.Parse(inParking.SubsequentRate);
 
                                             //Subsequent Amount = Max Hours * Subsequent Rate
-                                            float fAmount = float.Parse(inParking.InitialAmount) + fNoOfSlots;
+                                            float fAmount = float.Parse(inParking.InitialAmount) + subsequentAmount;
                                             inParking.rate = Convert.ToString(fAmount);
                                         }
                                         else                        //below 01:00 if only Initial Time = 25 Mins (25mins< Initial 1hr)
@@ -2906,10 +2906,10 @@ $" ISNULL(Convert(Varchar(20), pealt.InTime, 120), '-') pealtInTime,isnull(pealt
                                         {
                                             hours = hours + 1;
                                         }
-                                        int fNoOfSlots = Convert.ToInt32(hours) * int.Parse(inParking.SubsequentRate);
+                                        int subsequentAmount = Convert.ToInt32(hours) * int.Parse(inParking.SubsequentRate);
 
                                         //Subsequent Amount = Max Hours * Subsequent Rate
-                                        float fAmount = float.Parse(inParking.InitialAmount) + fNoOfSlots;
+                                        float fAmount = float.Parse(inParking.InitialAmount) + subsequentAmount;
                                         inParking.rate = Convert.ToString(fAmount);
                                     }
                                     else if (duration >= fTime)                  //fTime = 01:00;Initial 1hr  1hr - 59mins
@@ -2974,14 +2974,14 @@ $" ISNULL(Convert(Varchar(20), pealt.InTime, 120), '-') pealtInTime,isnull(pealt
             return "-";
         }
 
-        public string getPakingIDVehicleNum(string ReceiptID, ref string sResult)
+        public string getPakingIDVehicleNum(string ParkingReqId, ref string sResult)
         {
             try
             {
                 DataTable dt = new DataTable();
-                string query = "SELECT Vehicle_No FROM Tbl_Parking_Request WHERE ParkingReqId= @ReceiptID";
+                string query = "SELECT Vehicle_No FROM Tbl_Parking_Request WHERE ParkingReqId= @ParkingReqId";
 
-                dt = (new SqlServerDataAccess()).SqlQueryExecutor(query, ref sResult, new SqlParameter("@ReceiptID", ReceiptID));
+                dt = (new SqlServerDataAccess()).SqlQueryExecutor(query, ref sResult, new SqlParameter("@ParkingReqId", ParkingReqId));
                 if (dt != null && dt.Rows.Count > 0)
                 {
                     return dt.Rows[0]["Vehicle_No"].ToString();
