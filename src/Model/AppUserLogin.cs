@@ -331,11 +331,6 @@ namespace ApiDbProcessor.Model
             return code + id.ToString("00000");
         }
 
-        private string generateOrderNo1(string code, long id)
-        {
-            return code + id.ToString("00000");
-        }
-
         public string getPenaltyNumber(string siteId, ref string sResult)
         {
             try
@@ -351,7 +346,7 @@ namespace ApiDbProcessor.Model
                     query = "UPDATE Tbl_UniqueNumber SET MaxSize= ISNULL(MaxSize,0)+1 WHERE Name='Penalty' AND SiteID=" + long.Parse(siteId);
                     (new SqlServerDataAccess()).SqlNonQueryExecutor(query, ref sResult);
 
-                    return generateOrderNo1(penaltyinit, long.Parse(maxpenaltyNo));
+                    return generateOrderNo(penaltyinit, long.Parse(maxpenaltyNo));
                 }
             }
             catch (Exception ex)
@@ -375,7 +370,7 @@ namespace ApiDbProcessor.Model
                     query = "UPDATE Tbl_UniqueNumber SET MaxSize= ISNULL(MaxSize,0)+1 WHERE Name='Pass' AND SiteID=" + long.Parse(siteId);
                     (new SqlServerDataAccess()).SqlNonQueryExecutor(query, ref sResult);
 
-                    return generateOrderNo1(Passinit, long.Parse(MaxpassNo));
+                    return generateOrderNo(Passinit, long.Parse(MaxpassNo));
                 }
             }
             catch (Exception ex)
